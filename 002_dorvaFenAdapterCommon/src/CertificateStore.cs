@@ -166,7 +166,7 @@ namespace dorvaFen.Adapter.Common
                 X509Certificate2 cert;
                 // Only the PKI store type reads a certificate file with path and password; every
                 // other type falls back to the Windows store.
-                if (spConfig.DefaultStoreType == StoreType.PKI)
+                if (spConfig.DefaultStoreType == StoreType.PKIStore)
                 {
                     LogHelper.WriteInfo("getting certificate from PKI");
                     cert = CertificateHelper.GetPKICertificate(cse.Thumbprint, spConfig.StorePath, spConfig.StorePassword);

@@ -216,10 +216,10 @@ namespace Dorvafen.DrabeNo.DataContracts
         /// <returns>The full text description of the release.</returns>
         private static string GetDescription(AutoUpdateReleaseType typeid, string version)
         {
-            // Only Agent releases get the "Adapter" label. Every other type, including values that
-            // are not defined, falls through to "Management". For example, Agent with "2.1" gives
+            // Only Adapter releases get the "Adapter" label. Every other type, including values that
+            // are not defined, falls through to "Management". For example, Adapter with "2.1" gives
             // "Adapter 2.1".
-            if(typeid == AutoUpdateReleaseType.Agent)
+            if(typeid == AutoUpdateReleaseType.Adapter)
             {
                 return "Adapter " + version;
             }

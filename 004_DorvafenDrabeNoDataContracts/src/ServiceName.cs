@@ -13,6 +13,8 @@ namespace Dorvafen.DrabeNo.DataContracts
         TrackingService,
         DistributionHelper,
         DistributionService,
-        InteropService
+        InteropService,
+        SSAdatper,
+        DrabeNoAdapter
     }
 }

@@ -4,7 +4,6 @@ namespace Dorvafen.DrabeNo.DataContracts
     using System;
     using System.Runtime.Serialization;
 
-    using Dorvafen.DrabeNo.Kernel.Validation;
 
     /// <summary>
     /// Name and Company must each hold 1 to 150 characters; ProviderType must be non-null.

@@ -133,8 +133,8 @@ namespace dorvaFen.Adapter.StandardAdapter
             // serviceInstaller2
             // 
             serviceInstaller2.Description = "Stores outgoing dorvaFen messages locally to be later forwarded to the dorvaFen Gateway when connection becomes available.";
-            serviceInstaller2.DisplayName = "Dorvafen Standard Adapter Store &amp; Forward Service";
-            serviceInstaller2.ServiceName = "Dorvafen Standard Adapter Store &amp; Forward Service";
+            serviceInstaller2.DisplayName = "Dorvafen Standard Adapter Store & Forward Service";
+            serviceInstaller2.ServiceName = "Dorvafen Standard Adapter Store & Forward Service";
             serviceInstaller2.StartType = System.ServiceProcess.ServiceStartMode.Automatic;
             // 
             // ProjectInstaller

@@ -80,7 +80,8 @@ namespace dorvaFen.Adapter.Common.Helpers
         {
             X509Store store = new X509Store(StoreName.TrustedPeople, StoreLocation.LocalMachine);
             store.Open(OpenFlags.ReadOnly);
-            X509Certificate2Collection certificates = store.Certificates;
+            // A copy, because Mono empties the store's own collection when the store closes.
+            X509Certificate2Collection certificates = new X509Certificate2Collection(store.Certificates);
             store.Close();
 
             X509Certificate2Collection orderCerts = new X509Certificate2Collection();

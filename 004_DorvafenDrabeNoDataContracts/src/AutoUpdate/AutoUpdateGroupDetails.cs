@@ -3,8 +3,6 @@ namespace Dorvafen.DrabeNo.DataContracts.AutoUpdate
     using System.Collections.Generic;
     using System.Runtime.Serialization;
 
-    using Dorvafen.DrabeNo.Kernel.Validation;
-    using Dorvafen.DrabeNo.Kernel.Validation.Validators;
 
     /// <summary>
     /// Validate runs the Enterprise Library attribute validators declared on this type; no

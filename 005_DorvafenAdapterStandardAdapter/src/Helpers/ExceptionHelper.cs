@@ -7,7 +7,7 @@ namespace dorvaFen.Adapter.StandardAdapter.Helpers
 
 	public class ExceptionHelper
     {
-        public static FaultException<ServiceFault> HandleException(Exception ex, string errorCode, string errorMessage, ServiceName serviceName)
+        public static FaultException<ServiceFault> HandleException(Exception ex, string errorCode, string errorMessage, ServiceName serviceName = ServiceName.SSAdatper)
         {
             LogHelper.WriteException(ex);
 
@@ -21,7 +21,7 @@ namespace dorvaFen.Adapter.StandardAdapter.Helpers
             return serviceFaultException;
         }
 
-        public static FaultException<ServiceFault> HandleException(string errorCode, string errorMessage, ServiceName serviceName)
+        public static FaultException<ServiceFault> HandleException(string errorCode, string errorMessage, ServiceName serviceName = ServiceName.SSAdatper)
         {
             return HandleException(new Exception(errorMessage), errorCode, errorMessage, serviceName);
         }

@@ -94,7 +94,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             entry.AppendChild(file);
             entry.AppendChild(date);
 
-            if (activityType == ActivityType.UnSuccessful)
+            if (activityType == ActivityType.SendFailed)
             {
                 XmlElement err = doc.CreateElement("Error");
                 err.InnerText = errorMessage;
@@ -136,7 +136,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             if (!File.Exists(filename))
             {
                 File.WriteAllText(filename, msgSerialized);
-                LogActivity(sendersId, guid.ToString(), ActivityType.Transferred, filename, null);
+                LogActivity(sendersId, guid.ToString(), ActivityType.Stored, filename, null);
             }
         }
 
@@ -366,17 +366,17 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             switch (archiveMethod)
             {
                 case StoreAndForwardFileProvider.ArchiveMethod.UnChanged:
-                    this.LogActivity(scid, guid, ActivityType.UnSuccessful, file.FullName, errorMessage);
+                    this.LogActivity(scid, guid, ActivityType.SendFailed, file.FullName, errorMessage);
                     break;
                 case StoreAndForwardFileProvider.ArchiveMethod.Error:
                     string errFilename = Path.Combine(this.ErrorStorePath, file.Name);
                     if (File.Exists(errFilename)) File.Delete(errFilename);
                     file.MoveTo(errFilename);
-                    this.LogActivity(scid, guid, ActivityType.UnSuccessful, file.FullName, errorMessage);
+                    this.LogActivity(scid, guid, ActivityType.SendFailed, file.FullName, errorMessage);
                     break;
                 case StoreAndForwardFileProvider.ArchiveMethod.Complete: 
                     file.Delete();
-                    this.LogActivity(scid, guid, ActivityType.Successful, file.FullName, null);
+                    this.LogActivity(scid, guid, ActivityType.SendCompleted, file.FullName, null);
                     break;
                 default:
                     break;

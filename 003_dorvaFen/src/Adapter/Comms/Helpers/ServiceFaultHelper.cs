@@ -8,7 +8,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
     public class ServiceFaultHelper
     {
         public static FaultException<ServiceFault> HandleException(Exception ex, string errorCode, string errorMessage,
-            ServiceName serviceName)
+            ServiceName serviceName = ServiceName.DrabeNoAdapter)
         {
             // Exact type match only. Subclasses of FaultException<ServiceFault> are wrapped again
             // instead of being passed through.
@@ -38,7 +38,7 @@ namespace dorvaFen.Adapter.Comms.Helpers
             return HandleException(ex, "EC9001", errorMessage, serviceName);
         }
 
-        public static FaultException<ServiceFault> HandleException(string errorCode, string errorMessage, ServiceName serviceName)
+        public static FaultException<ServiceFault> HandleException(string errorCode, string errorMessage, ServiceName serviceName = ServiceName.DrabeNoAdapter)
         {
             // Takes no exception, so a synthetic one carrying errorMessage is made to fill the
             // fault detail.

@@ -1,0 +1,17 @@
+#!/usr/bin/env bash
+# Builds everything (the native PsiCore stand-in, then the solution) and runs the tests under Mono.
+set -euo pipefail
+cd "$(dirname "$0")"
+export MONO_IOMAP=all
+
+if [ -f stubs/PsiCore/Makefile ]; then
+    make -s -C stubs/PsiCore
+fi
+dotnet build Dorvafen.sln -nologo -v quiet
+
+# The configuration tool's tests open windows, so they need a display.
+if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then
+    xvfb-run -a dotnet test tests/Dorvafen.Tests --no-build -nologo
+else
+    dotnet test tests/Dorvafen.Tests --no-build -nologo
+fi
