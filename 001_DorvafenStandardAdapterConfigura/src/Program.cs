@@ -173,7 +173,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                     if (pfxFiles.Count() == 1)
                     {
                         var certificateTumbprint = CertificateHelper.InstallCertificateToWindowsStore(
-                            Path.Combine(certificateFolder, pfxFiles.First()), password).Thumbprint;
+                            pfxFiles.First(), password).Thumbprint;
 
                         SaveConfigurationEncryptionThumbprint(certificateTumbprint);
                         // The password file is deleted only after the thumbprint is saved; if

@@ -258,7 +258,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                     {
                         DorvafenAdapterMessage message1 = MessageBuilder.CreateAdapterMessage(messageDoc.OuterXml, messagetype, conversationid, senderid, destinationid);
 
-                        StoreDorvafenAdapterMessage(message1, messagetype, conversationid, destinationid);
+                        StoreDorvafenAdapterMessage(message1, messagetype, new Guid(message1.Header.ConversationID), destinationid);
                     }
 
                     throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, errorCode, ErrorMessages.E99016);

@@ -47,6 +47,7 @@ namespace Dorvafen.Tests
             provider.SetAttribute("supportedHealthIdentityCodes", "1");
             providers.AppendChild(provider);
             config.SelectSingleNode("//storeAndForward/providers/add/@messageStorePath").Value = Path.Combine(Root, "StoreAndForward");
+            config.SelectSingleNode("//storeAndForward/providers/add/@intervalInSeconds").Value = "1";
             config.Save(ConfigPath);
             SetAppSetting("MessageDebug.Location", Path.Combine(Root, "MessageDebug"));
 
@@ -73,6 +74,20 @@ namespace Dorvafen.Tests
                 Gateway = (GatewayService)_gatewayHost.SingletonInstance;
             }
         }
+
+        /// <summary>
+        /// Starts the store-and-forward service host once for the run, as its service does.
+        /// </summary>
+        public void StartStoreAndForward()
+        {
+            if (_storeAndForwardHost == null)
+            {
+                _storeAndForwardHost = new dorvaFen.Adapter.StandardAdapter.StoreAndForwardServiceHost();
+                _storeAndForwardHost.StartDebug();
+            }
+        }
+
+        private dorvaFen.Adapter.StandardAdapter.StoreAndForwardServiceHost _storeAndForwardHost;
 
         public void StopGateway()
         {

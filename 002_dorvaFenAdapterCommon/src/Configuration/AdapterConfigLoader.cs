@@ -283,7 +283,10 @@ namespace dorvaFen.Adapter.Common.Configuration
                 // With no resolver, external DTDs and entities are not fetched while the files
                 // load.
                 srcDoc.XmlResolver = null;
-                srcDoc.Load(srcFile);
+                using (var srcReader = System.IO.File.OpenText(srcFile))
+                {
+                    srcDoc.Load(srcReader);
+                }
                 XmlDocument destDoc = new XmlDocument();
                 destDoc.XmlResolver = null;
                 destDoc.Load(GetConfigFileLocation());

@@ -22,20 +22,20 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
         public string MessageStorePath 
         {
             get {
-                return Path.Combine(BasePath, @"Messages\");
+                return Path.Combine(BasePath, "Messages") + Path.DirectorySeparatorChar;
             }
         }
         public string ErrorStorePath
         {
             get
             {
-                return Path.Combine(BasePath, @"Errors\");
+                return Path.Combine(BasePath, "Errors") + Path.DirectorySeparatorChar;
             }
         }
         public string LogStorePath
         {
             get {
-                return Path.Combine(BasePath, @"Logs\");
+                return Path.Combine(BasePath, "Logs") + Path.DirectorySeparatorChar;
             }
         }
 

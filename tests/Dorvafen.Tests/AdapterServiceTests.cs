@@ -1,0 +1,133 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.ServiceModel;
+using System.Threading;
+using System.Xml;
+using dorvaFen.Adapter.Common;
+using dorvaFen.Adapter.Comms.Helpers;
+using dorvaFen.Adapter.StandardAdapter;
+using Dorvafen.DrabeNo.DataContracts;
+using Dorvafen.DrabeNoAdapter;
+using Xunit;
+
+namespace Dorvafen.Tests
+{
+    /// <summary>
+    /// The adapter as its service host starts it, called over WCF as prescribing software calls it,
+    /// with the gateway stand-in in this process.
+    /// </summary>
+    [Collection("Adapter")]
+    public class AdapterServiceTests : IDisposable
+    {
+        private readonly AdapterEnvironment _environment;
+        private readonly AdapterServiceHost _serviceHost = new AdapterServiceHost();
+        private readonly ChannelFactory<IDrabeNoAdapterOutbound> _factory = new ChannelFactory<IDrabeNoAdapterOutbound>("Adapter");
+        private readonly IDrabeNoAdapterOutbound _adapter;
+
+        public AdapterServiceTests(AdapterEnvironment environment)
+        {
+            _environment = environment;
+            _environment.StartGateway();
+            _serviceHost.StartDebug();
+            _adapter = _factory.CreateChannel();
+        }
+
+        public void Dispose()
+        {
+            _factory.Abort();
+            _serviceHost.Stop();
+        }
+
+        [Fact]
+        public void StartPingsEachProviderAndThenAuditsItsVersion()
+        {
+            _environment.Gateway.AdapterVersions.Clear();
+
+            for (int i = 0; i < 100 && !_environment.Gateway.AdapterVersions.ContainsKey(AdapterEnvironment.EntityId); i++)
+            {
+                Thread.Sleep(100);
+            }
+
+            Assert.True(_environment.Gateway.AdapterVersions.ContainsKey(AdapterEnvironment.EntityId));
+        }
+
+        [Fact]
+        public void GeneratedScidsPassValidationAndUnsupportedHealthCodesGiveNull()
+        {
+            foreach (string scid in new[] { _adapter.GenerateSCID(), _adapter.GenerateSCIDWithSenderId(AdapterEnvironment.EntityId), _adapter.GenerateSCIDWithHealthIdCode("1"), _adapter.GenerateSCIDWithSenderIdAndHealthIdCode(AdapterEnvironment.EntityId, "1") })
+            {
+                System.Collections.Generic.List<OperationError> errors;
+                Assert.Equal(18, scid.Length);
+                Assert.True(MessageBuilder.ValidateSCID(scid, "DORVAFEN001", AdapterEnvironment.EntityId, AdapterEnvironment.HealthIdCode, new[] { "1" }, out errors));
+            }
+
+            Assert.Null(_adapter.GenerateSCIDWithHealthIdCode("3"));
+            var fault = Assert.Throws<FaultException<ServiceFault>>(() => _adapter.GenerateSCIDWithSenderId("99999"));
+            Assert.Equal(ErrorCodes.E99027, fault.Detail.Code);
+        }
+
+        [Fact]
+        public void SentPrescriptionComesBackDecryptedAndItsScidOnlyOnce()
+        {
+            _environment.SetAppSetting("MessageDebug.Enabled", "true");
+            Directory.CreateDirectory(Path.Combine(_environment.Root, "MessageDebug"));
+            string scid = _adapter.GenerateSCID();
+            try
+            {
+                DorvafenAdapterMessage reply = _adapter.SendDorvafenMessage(Messages.Prescription(scid), "DORVAFEN001", Guid.Empty, "GATEWAY");
+
+                var payload = new XmlDocument();
+                payload.LoadXml(reply.Payload);
+                Assert.Equal("Amoxicillin 500mg capsule", payload.SelectSingleNode("//*[local-name()='Drug']").InnerText);
+                Assert.Equal("2026-12-01T09:30:00", payload.SelectSingleNode("//*[local-name()='CreatedDate']").InnerText);
+                Assert.True(File.Exists(Path.Combine(_environment.Gateway.MessageStorePath, scid + ".xml")));
+                Assert.Single(Directory.GetFiles(Path.Combine(_environment.Root, "MessageDebug"), "DORVAFEN001_" + scid + "_*.xml"));
+            }
+            finally
+            {
+                _environment.SetAppSetting("MessageDebug.Enabled", "false");
+            }
+
+            var fault = Assert.Throws<FaultException<ServiceFault>>(() => _adapter.SendDorvafenMessageWithSenderId(Messages.Prescription(scid), "DORVAFEN001", Guid.Empty, AdapterEnvironment.EntityId, "GATEWAY"));
+            Assert.Equal(Dorvafen.Gateway.Stub.GatewayService.DuplicateScidCode, fault.Detail.Code);
+        }
+
+        [Fact]
+        public void ScidOfAnotherEntityIsRefusedBeforeSending()
+        {
+            string body = "254321BCDFGHJKMNP";
+            string scid = body + MessageBuilder.GetCheckSum(body.ToCharArray());
+
+            var fault = Assert.Throws<FaultException<ServiceFault>>(() => _adapter.SendDorvafenMessage(Messages.Prescription(scid), "DORVAFEN001", Guid.Empty, "GATEWAY"));
+
+            Assert.Equal(ErrorCodes.E99012, fault.Detail.Code);
+            Assert.False(File.Exists(Path.Combine(_environment.Gateway.MessageStorePath, scid + ".xml")));
+        }
+
+        [Fact]
+        public void PingListsTheAdapterAndEachPartOfTheGateway()
+        {
+            var results = _adapter.Ping();
+
+            Assert.Equal("SSAdatper - " + AdapterEnvironment.EntityId, results[0].Name);
+            Assert.Equal(4, results.Count);
+            Assert.All(results, r => Assert.True(r.IsSuccessful));
+            Assert.Equal(results.Select(r => r.Name), _adapter.PingWithSenderId(AdapterEnvironment.EntityId).Select(r => r.Name));
+        }
+
+        [Fact]
+        public void PingWithTheGatewayDownHasOnlyTheAdapterEntry()
+        {
+            _environment.StopGateway();
+
+            Assert.Equal(new[] { "SSAdatper - " + AdapterEnvironment.EntityId }, _adapter.Ping().Select(r => r.Name));
+        }
+
+        [Fact]
+        public void VersionIsAnswered()
+        {
+            Assert.NotNull(_adapter.GetAdapterVersion());
+        }
+    }
+}
