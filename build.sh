@@ -2,7 +2,6 @@
 # Builds everything (the native PsiCore stand-in, then the solution) and runs the tests under Mono.
 set -euo pipefail
 cd "$(dirname "$0")"
-export MONO_IOMAP=all
 
 if [ -f stubs/PsiCore/Makefile ]; then
     make -s -C stubs/PsiCore

@@ -5,7 +5,6 @@ using System.Linq;
 using System.Reflection;
 using System.Windows.Forms;
 using Dorvafen.StandardAdapter.Configuration.UI;
-using Dorvafen.StandardAdapter.Configuration.UI.Dtos;
 using CommandLine;
 using dorvaFen.Adapter.Common.Configuration;
 using dorvaFen.Adapter.Common.Helpers;

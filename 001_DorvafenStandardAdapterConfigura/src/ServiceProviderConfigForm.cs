@@ -77,8 +77,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         private void InitializeForm()
         {
             // This runs after LoadDorvafenConfigValues, so the storeType read from config is always
-            // replaced with LocalMachine, and that is the value the save writes.
-            storeType = CertificateHelper.CertificateStoreType.LocalMachine.ToString();
+            // replaced with WindowsStore, and that is the value the save writes.
+            storeType = CertificateHelper.CertificateStoreType.WindowsStore.ToString();
             try
             {
                 x509Certificate2Collection = CertificateHelper.GetPrivateCertificatesFromWindowsStore();

@@ -2,7 +2,6 @@ using CommandLine;
 
 namespace Dorvafen.StandardAdapter.Configuration.UI
 {
-    using Dorvafen.StandardAdapter.Configuration.UI.Dtos;
     using Dorvafen.DrabeNo.DataContracts;
 
     public class StartupOptions

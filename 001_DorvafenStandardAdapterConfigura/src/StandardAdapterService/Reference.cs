@@ -3,7 +3,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI.StandardAdapterService {
     
     /// <remarks/>
     [System.CodeDom.Compiler.GeneratedCodeAttribute("System.ServiceModel", "4.0.0.0")]
-    [System.ServiceModel.ServiceContractAttribute(Namespace="http://drabeno.example/integration/v1", ConfigurationName="StandardAdapterService.IDrabeNoAdapterOutbound")]
+    [System.ServiceModel.ServiceContractAttribute(Namespace="http://gateway.example/integration/v1", ConfigurationName="StandardAdapterService.IDrabeNoAdapterOutbound")]
     public interface IDrabeNoAdapterOutbound {
         
         [System.ServiceModel.OperationContractAttribute(Action="urn:Dorvafen:Adapter:Outbound:GenerateSCID:v1:Request", ReplyAction="urn:Dorvafen:Adapter:Outbound:GenerateSCID:v1:Response")]
