@@ -125,6 +125,51 @@ namespace Dorvafen.Tests
         }
 
         [Fact]
+        public void ToolRegistersACertificateWithTheGatewayThroughTheAdapter()
+        {
+            _environment.SetAppSetting("DorvafenAdapter.MessageTypesForSCIDValidationException", "MDU001, ADM007");
+            try
+            {
+                var certificate = new System.Security.Cryptography.X509Certificates.X509Certificate2(AdapterEnvironment.DataFile("provider.pfx"), AdapterEnvironment.Password);
+                var updater = new Dorvafen.StandardAdapter.Configuration.UI.ClientCertificateUpdater();
+
+                updater.UpdateCertificate(AdapterEnvironment.EntityId, certificate.Thumbprint, Convert.ToBase64String(certificate.RawData));
+                Assert.Equal(certificate.Thumbprint, _environment.Gateway.EntityCertificates[AdapterEnvironment.EntityId]);
+
+                var refused = Assert.ThrowsAny<Exception>(() => updater.UpdateCertificate(AdapterEnvironment.EntityId, _environment.GatewayThumbprint, Convert.ToBase64String(certificate.RawData)));
+                Assert.Contains(Dorvafen.Gateway.Stub.GatewayService.InvalidCertificateCode, refused.Message);
+            }
+            finally
+            {
+                _environment.SetAppSetting("DorvafenAdapter.MessageTypesForSCIDValidationException", "");
+            }
+        }
+
+        [Fact]
+        public void KeptAliveConnectionIsRepingedAndResetWhenSlow()
+        {
+            var entity = new EntityInfo { EntityId = AdapterEnvironment.EntityId, Adapter = new dorvaFen.Adapter.Comms.DirectAdapter("DorvafenGateway", new CertificateStore(), AdapterEnvironment.EntityId, AdapterEnvironment.HealthIdCode, new string[0]) };
+
+            entity.ManageConnection();
+            Assert.True((DateTime.Now - entity.LastPinged).TotalSeconds < 10);
+
+            entity.RecordActivity(TimeSpan.FromSeconds(5));
+            entity.ManageConnection();
+            Assert.Equal(5000, entity.GetAverageTimings());
+
+            _environment.SetAppSetting("Connection.PersistenceInMinutes", "-1");
+            try
+            {
+                entity.ManageConnection();
+                Assert.Equal(0, entity.GetAverageTimings());
+            }
+            finally
+            {
+                _environment.SetAppSetting("Connection.PersistenceInMinutes", "10");
+            }
+        }
+
+        [Fact]
         public void VersionIsAnswered()
         {
             Assert.NotNull(_adapter.GetAdapterVersion());

@@ -81,13 +81,14 @@ namespace Dorvafen.Tests
             Assert.Equal(ErrorCodes.E99016, SendWithGatewayDown(scid).Detail.Code);
 
             string stored = Assert.Single(StoredFiles("Messages", scid));
+            WaitFor(() => Log().Contains("<Scid>" + scid + "</Scid>"));
             Assert.Contains("<Scid>" + scid + "</Scid>", Log());
             Assert.Contains("<ActivityType>Stored</ActivityType>", Log());
             Thread.Sleep(1500);
             Assert.True(File.Exists(stored));
 
             _environment.StartGateway();
-            WaitFor(() => !File.Exists(stored));
+            WaitFor(() => !File.Exists(stored) && Log().Contains("<ActivityType>SendCompleted</ActivityType>"));
 
             Assert.False(File.Exists(stored));
             Assert.True(File.Exists(Path.Combine(_environment.Gateway.MessageStorePath, scid + ".xml")));
@@ -102,7 +103,7 @@ namespace Dorvafen.Tests
             SendWithGatewayDown(scid);
 
             _environment.StartGateway();
-            WaitFor(() => StoredFiles("Errors", scid).Length == 1);
+            WaitFor(() => StoredFiles("Errors", scid).Length == 1 && Log().Contains(Dorvafen.Gateway.Stub.GatewayService.DuplicateScidCode));
 
             Assert.Empty(StoredFiles("Messages", scid));
             Assert.Single(StoredFiles("Errors", scid));
