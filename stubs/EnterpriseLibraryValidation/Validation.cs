@@ -10,20 +10,16 @@ using Microsoft.Practices.EnterpriseLibrary.Validation.Validators;
 namespace Microsoft.Practices.EnterpriseLibrary.Validation
 {
     /// <summary>
-    /// One broken rule: the message template of the validator and the property it was found on.
+    /// One broken rule: the message template of the validator.
     /// </summary>
     public class ValidationResult
     {
-        public ValidationResult(string message, object target, string key)
+        public ValidationResult(string message)
         {
             Message = message;
-            Target = target;
-            Key = key;
         }
 
         public string Message { get; private set; }
-        public object Target { get; private set; }
-        public string Key { get; private set; }
     }
 
     /// <summary>
@@ -36,11 +32,6 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation
         public bool IsValid
         {
             get { return _results.Count == 0; }
-        }
-
-        public int Count
-        {
-            get { return _results.Count; }
         }
 
         public void AddResult(ValidationResult result)
@@ -86,7 +77,7 @@ namespace Microsoft.Practices.EnterpriseLibrary.Validation
                 {
                     if (!validator.IsValid(value))
                     {
-                        results.AddResult(new ValidationResult(validator.MessageTemplate, target, property.Name));
+                        results.AddResult(new ValidationResult(validator.MessageTemplate));
                     }
                 }
             }

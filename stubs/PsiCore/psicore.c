@@ -273,13 +273,6 @@ int PsiAdd(obj *list, obj *item)
     return 1;
 }
 
-int PsiSize(obj *list) { return list ? list->count : 0; }
-
-obj *PsiGetAt(obj *list, int position)
-{
-    return list && position >= 0 && position < list->count ? ref(list->items[position]) : NULL;
-}
-
 obj *PsiNewAttribute(const char *name, const char *value)
 {
     obj *attribute = new_obj(ATTRIBUTE);

@@ -51,7 +51,7 @@ namespace System.ServiceProcess
         /// <summary>
         /// The lock file mono-service keeps the service's process id in.
         /// </summary>
-        public string LockFile
+        private string LockFile
         {
             get
             {

@@ -13,7 +13,6 @@ namespace dorvaFen.Adapter.Common.Configuration
     {
         private const string SERVICES_REGISTRY_KEY = @"SYSTEM\CurrentControlSet\Services";
 
-        public string ServiceName { get; private set; }
         public string DisplayName { get; private set; }
         public string ImageDirectory { get; private set; }
 
@@ -41,7 +40,6 @@ namespace dorvaFen.Adapter.Common.Configuration
 
                         services.Add(new ServiceController
                         {
-                            ServiceName = name,
                             DisplayName = serviceKey.GetValue("DisplayName") as string,
                             ImageDirectory = GetImageDirectory(serviceKey.GetValue("ImagePath") as string)
                         });
