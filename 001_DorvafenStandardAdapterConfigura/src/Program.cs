@@ -70,7 +70,12 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 Application.EnableVisualStyles();
                 Application.SetCompatibleTextRenderingDefault(false);
                 EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, "Loading dorvaFen Configuration", EventLogEntryType.Information);
-                Application.Run(new ServiceProviderConfigForm(startupOptions));
+                var configForm = new ServiceProviderConfigForm(startupOptions);
+                // A self-service run saves, tests and closes the form inside its constructor.
+                if (!configForm.IsDisposed)
+                {
+                    Application.Run(configForm);
+                }
 
                 return 0;
             }

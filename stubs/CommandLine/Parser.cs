@@ -29,15 +29,11 @@ namespace CommandLine
         public ParserSettings(bool caseSensitive, bool mutuallyExclusive, bool ignoreUnknownArguments, TextWriter helpWriter)
         {
             CaseSensitive = caseSensitive;
-            MutuallyExclusive = mutuallyExclusive;
             IgnoreUnknownArguments = ignoreUnknownArguments;
-            HelpWriter = helpWriter;
         }
 
         public bool CaseSensitive { get; private set; }
-        public bool MutuallyExclusive { get; private set; }
         public bool IgnoreUnknownArguments { get; private set; }
-        public TextWriter HelpWriter { get; private set; }
     }
 
     public sealed class Parser

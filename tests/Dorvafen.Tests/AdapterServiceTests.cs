@@ -1,4 +1,5 @@
 using System;
+using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.ServiceModel;
@@ -172,7 +173,42 @@ namespace Dorvafen.Tests
         [Fact]
         public void VersionIsAnswered()
         {
-            Assert.NotNull(_adapter.GetAdapterVersion());
+            // The version is the entry assembly's, so the adapter runs here as its service does:
+            // its exe under mono-service, beside this run's config (on the shipped port).
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe")))
+            {
+                File.Copy(file, Path.Combine(_environment.Root, Path.GetFileName(file)), true);
+            }
+            var start = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/mono-service.exe -l:version.lock \"-n:Dorvafen Standard Adapter Service\" Dorvafen.DrabeNoAdapter.StandardAdapter.exe") { UseShellExecute = false, WorkingDirectory = _environment.Root };
+            var factory = new ChannelFactory<IDrabeNoAdapterOutbound>(new BasicHttpBinding(), "http://localhost:8731/DorvafenAdapter");
+            using (var service = Process.Start(start))
+            {
+                try
+                {
+                    AdapterVersion version = null;
+                    for (int i = 0; i < 100 && version == null; i++)
+                    {
+                        try
+                        {
+                            version = factory.CreateChannel().GetAdapterVersion();
+                        }
+                        catch (CommunicationException)
+                        {
+                            Thread.Sleep(200);
+                        }
+                    }
+                    var adapterAssembly = typeof(AdapterServiceHost).Assembly.GetName();
+
+                    Assert.Equal(adapterAssembly.Name, version.AssemblyName);
+                    Assert.Equal(adapterAssembly.Version.ToString(), version.VersionNo);
+                }
+                finally
+                {
+                    factory.Abort();
+                    service.Kill();
+                    service.WaitForExit();
+                }
+            }
         }
     }
 }

@@ -177,7 +177,7 @@ namespace Dorvafen.Tests
         {
             string before = File.ReadAllText(_config);
 
-            RunTool("-m", "selfservice", "-t", "dispenser", "-e", "54321", "-a");
+            Assert.Equal(0, RunTool("-m", "selfservice", "-t", "dispenser", "-e", "54321", "-a"));
 
             Assert.True(File.Exists(_config + ".bak"));
             Assert.Equal(before, File.ReadAllText(_config));
