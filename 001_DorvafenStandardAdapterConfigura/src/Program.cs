@@ -25,7 +25,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         private const string DORVAFEN_ADAPTER_SERVICE = "dorvaFen Standard Adapter Installer";
 
         /// <summary>
-        /// Store identifiers passed to CertificateHelper; only the root value is used below.
+        /// Store identifiers passed to CertificateHelper: the production authorities go to the
+        /// root store, the test authorities only to trusted people, where they anchor no chain.
         /// </summary>
         private const int WIN_CERT_STORE_ROOT = 6;
         private const int WIN_CERT_STORE_TRUSTED_PEOPLE = 7;
@@ -148,6 +149,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             catch (Exception e)
             {
                 EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, "Error migrating config " + e.Message, EventLogEntryType.Error);                
+                throw;
             }            
             
             EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, "Ending RunUpgradeTasks", EventLogEntryType.Information);
@@ -227,8 +229,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
         private static void InstallPublicTrustedRootCerts(string installedPath)
         {
-            InstallCert(Path.Combine(installedPath, "TestMedicareRoot.cer"), WIN_CERT_STORE_ROOT);
-            InstallCert(Path.Combine(installedPath, "TestMedicareOrg2.cer"), WIN_CERT_STORE_ROOT);
+            InstallCert(Path.Combine(installedPath, "TestMedicareRoot.cer"), WIN_CERT_STORE_TRUSTED_PEOPLE);
+            InstallCert(Path.Combine(installedPath, "TestMedicareOrg2.cer"), WIN_CERT_STORE_TRUSTED_PEOPLE);
             
             InstallCert(Path.Combine(installedPath, "MedicareRoot.cer"), WIN_CERT_STORE_ROOT);
             InstallCert(Path.Combine(installedPath, "MedicareOrg1.cer"), WIN_CERT_STORE_ROOT);

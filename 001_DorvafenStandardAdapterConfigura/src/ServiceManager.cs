@@ -55,10 +55,12 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 int millisec1 = Environment.TickCount;
 
                 var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
-                // Unlike StopService, this stops without checking state, so a service that is
-                // already stopped throws here.
-                service.Stop();
-                service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                // A service that is already stopped is only started.
+                if (service.Status != ServiceControllerStatus.Stopped)
+                {
+                    service.Stop();
+                    service.WaitForStatus(ServiceControllerStatus.Stopped, timeout);
+                }
 
                 // count the rest of the timeout
                 int millisec2 = Environment.TickCount;

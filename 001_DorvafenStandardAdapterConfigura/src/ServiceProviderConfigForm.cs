@@ -48,10 +48,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             if (healthIdCode == 3 && !string.IsNullOrEmpty(_supportedHealthIdFromConfig))
                 supportedHealthIdCode = int.Parse(_supportedHealthIdFromConfig);
 
-            // Setting a radio button here raises RdbPharmacy_CheckedChanged, which overwrites
-            // healthIdCode and supportedHealthIdCode from the chosen button. For example, (3, 2)
-            // read from config becomes (2, 3). The pharmacy-with-Medchart case has no branch in
-            // that handler, so its codes stay as read.
+            // Setting a radio button here raises RdbPharmacy_CheckedChanged, which sets
+            // healthIdCode and supportedHealthIdCode from the chosen button: the same codes that
+            // selected it.
             SetInitialHealthCodeType();
             // Runs after the health codes are known, because it keeps only entries whose
             // healthIdentityCode matches healthIdCode. Moving it earlier would compare every entry
@@ -106,10 +105,10 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 GetCertificatesFromWindowStore();
             }
 
-            // The ID is skipped if it is already listed, so repeated unattended runs add no
-            // duplicates.
+            // The ID is skipped if it is already listed in any letter case (the save writes IDs in
+            // upper case), so repeated unattended runs add no duplicates.
             if (!string.IsNullOrEmpty(_startupOptions.EntityId)
-                && !entityIds.Contains(_startupOptions.EntityId))
+                && !entityIds.Exists(id => string.Equals(id, _startupOptions.EntityId, StringComparison.OrdinalIgnoreCase)))
             {
                 AddUser(_startupOptions.EntityId);
             }
@@ -507,7 +506,11 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             }
             else if (rdbMedchartPrescriber.Checked)
             {
-                SetHealthCodeIds(2, 3);
+                SetHealthCodeIds(3, 2);
+            }
+            else if (rdbMedchartPharmacy.Checked)
+            {
+                SetHealthCodeIds(3, 1);
             }
 
         }

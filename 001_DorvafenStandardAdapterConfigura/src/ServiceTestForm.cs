@@ -218,8 +218,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
         /// <summary>
         /// Returns 0 for full success or when skipped, 2 when at least one provider failed but
-        /// another succeeded, and 1 when every provider failed or a step outside the per-provider
-        /// loops threw. The caller treats only 1 as failure.
+        /// another succeeded, or when a later step threw once the gateway holds the new
+        /// certificate, and 1 when every provider failed or a step before any gateway update threw.
+        /// The caller treats only 1 as failure.
         /// </summary>
         private int UpdateCertificateOnGateway(XmlDocument adpaterConfig, X509Certificate2 certificate)
         {
@@ -232,6 +233,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             }
 
             int r = 0;
+            int ccuOkCount = 0;
             try
             {
                 //START: HACK: added update to activate ADM007
@@ -262,16 +264,15 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 var serviceProviders = new System.Collections.Generic.List<string>();
 
                 // The entity IDs are collected before any gateway call, so the patch loop below
-                // goes over the same list. If the validServiceProviders node is missing, this
-                // throws and the method returns 1.
-                foreach (XmlNode serviceProviderNode in adpaterConfig.SelectSingleNode("//validServiceProviders").ChildNodes)
+                // goes over the same list; other nodes, such as comments, are skipped. If the
+                // validServiceProviders node is missing, this throws and the method returns 1.
+                foreach (XmlNode serviceProviderNode in adpaterConfig.SelectSingleNode("//validServiceProviders").SelectNodes("add"))
                 {
                     serviceProviders.Add(((XmlElement)serviceProviderNode).GetAttribute("entityID"));
                 }
 
                 //STEP 1: update Certificates on the Gateway based on serviceProvider entityId
                 // and update the thumbprint on the configuration file
-                int ccuOkCount = 0;
                 foreach (var serviceProvider in serviceProviders)
                 {
                     try
@@ -327,7 +328,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             }
             catch (Exception ex)
             {
-                r = 1;
+                r = ccuOkCount == 0 ? 1 : 2;
                 updateGatewayMessage = DisplayErrorMessage("There was an error updating the certificate on the dorvaFen Gateway");
                 LogHelper.WriteException(ex, "[CONFIG]: ");
             }
@@ -389,8 +390,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             {
                 LogHelper.WriteInfo("[CONFIG]: Updating certificates process starting... ");
                 AdapterConfigLoader.BackupConfigurationFile();
-                // Only a return of 1 counts as failure here; 2 (some providers failed) still lets
-                // the save, restart and ping go ahead.
+                // Only a return of 1 counts as failure here; 2 (some providers, or a step after the
+                // gateway update, failed) still lets the save, restart and ping go ahead.
                 int ccuResult = UpdateCertificateOnGateway(_adpaterConfig, _selectedCertificate);
                 result = ccuResult != 1;
 
@@ -453,9 +454,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             bool status = true;
 
             rollbackMessage = "Rolling back changes to configuration file and restarting adapter ...";
-            // This runs on the worker thread through Process, not on the UI thread, unlike the
-            // labels set in bw_ProgressChanged.
-            lblRollback.Text = rollbackMessage;
+            // This runs on the worker thread through Process, so the label is set on the UI thread
+            // by bw_ProgressChanged.
+            backgroundWorker.ReportProgress((int)ProgressState.RollbackConfigStart);
             try
             {
                 // If the restore succeeds, the status is true even though the certificate change

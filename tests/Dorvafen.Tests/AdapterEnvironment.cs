@@ -1,6 +1,7 @@
 using System;
 using System.Diagnostics;
 using System.IO;
+using System.Linq;
 using System.ServiceModel;
 using System.Xml;
 using dorvaFen.Adapter.Common.Configuration;
@@ -64,6 +65,17 @@ namespace Dorvafen.Tests
         public static string DataFile(string name)
         {
             return Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "data", name);
+        }
+
+        /// <summary>
+        /// Copies the adapter's and the tool's binaries into a folder, as an install does.
+        /// </summary>
+        public static void CopyBinaries(string folder)
+        {
+            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe")))
+            {
+                File.Copy(file, Path.Combine(folder, Path.GetFileName(file)), true);
+            }
         }
 
         public void StartGateway()

@@ -139,6 +139,35 @@ namespace Dorvafen.Tests
 
                 var refused = Assert.ThrowsAny<Exception>(() => updater.UpdateCertificate(AdapterEnvironment.EntityId, _environment.GatewayThumbprint, Convert.ToBase64String(certificate.RawData)));
                 Assert.Contains(Dorvafen.Gateway.Stub.GatewayService.InvalidCertificateCode, refused.Message);
+
+                // The test form's update (-g): the gateway takes the certificate for one provider, then
+                // the services cannot restart here; the config is saved, not rolled back.
+                string folder = Path.Combine(_environment.Root, "tool-" + Guid.NewGuid().ToString("N"));
+                Directory.CreateDirectory(folder);
+                File.Copy(_environment.ConfigPath, Path.Combine(folder, Path.GetFileName(_environment.ConfigPath)));
+                var config = new XmlDocument();
+                config.Load(_environment.ConfigPath);
+                var other = (XmlElement)config.SelectSingleNode("//validServiceProviders/add").CloneNode(true);
+                other.SetAttribute("entityID", "99999");
+                config.SelectSingleNode("//validServiceProviders").AppendChild(other);
+                _environment.Gateway.EntityCertificates.Clear();
+                string current = Environment.CurrentDirectory;
+                Environment.CurrentDirectory = folder;
+                try
+                {
+                    using (var form = new Dorvafen.StandardAdapter.Configuration.UI.ServiceTestForm(config, true, certificate, new Dorvafen.StandardAdapter.Configuration.UI.StartupOptions { Autoclose = true }))
+                    {
+                        form.ShowDialog();
+                    }
+                }
+                finally
+                {
+                    Environment.CurrentDirectory = current;
+                }
+                Assert.Equal(certificate.Thumbprint, _environment.Gateway.EntityCertificates[AdapterEnvironment.EntityId]);
+                var saved = new XmlDocument();
+                saved.Load(Path.Combine(folder, Path.GetFileName(_environment.ConfigPath)));
+                Assert.NotNull(saved.SelectSingleNode("//validServiceProviders/add[@entityID='99999']"));
             }
             finally
             {
@@ -175,10 +204,7 @@ namespace Dorvafen.Tests
         {
             // The version is the entry assembly's, so the adapter runs here as its service does:
             // its exe under mono-service, beside this run's config (on the shipped port).
-            foreach (string file in Directory.GetFiles(AppDomain.CurrentDomain.BaseDirectory).Where(f => f.EndsWith(".dll") || f.EndsWith(".so") || f.EndsWith(".exe")))
-            {
-                File.Copy(file, Path.Combine(_environment.Root, Path.GetFileName(file)), true);
-            }
+            AdapterEnvironment.CopyBinaries(_environment.Root);
             var start = new ProcessStartInfo("mono", "/usr/lib/mono/4.5/mono-service.exe -l:version.lock \"-n:Dorvafen Standard Adapter Service\" Dorvafen.DrabeNoAdapter.StandardAdapter.exe") { UseShellExecute = false, WorkingDirectory = _environment.Root };
             var factory = new ChannelFactory<IDrabeNoAdapterOutbound>(new BasicHttpBinding(), "http://localhost:8731/DorvafenAdapter");
             using (var service = Process.Start(start))

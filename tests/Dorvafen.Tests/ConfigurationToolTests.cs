@@ -4,6 +4,7 @@ using System.Diagnostics;
 using System.IO;
 using System.Linq;
 using System.Reflection;
+using System.Security.Cryptography.X509Certificates;
 using System.Windows.Forms;
 using System.Xml;
 using dorvaFen.Adapter.Common.Configuration;
@@ -142,28 +143,45 @@ namespace Dorvafen.Tests
             return config;
         }
 
+        private static void AddProvider(XmlDocument config, string entityId, string healthIdentityCode)
+        {
+            var other = (XmlElement)config.SelectSingleNode("//validServiceProviders/add").CloneNode(true);
+            other.SetAttribute("entityID", entityId);
+            other.SetAttribute("healthIdentityCode", healthIdentityCode);
+            config.SelectSingleNode("//validServiceProviders").AppendChild(other);
+        }
+
         [Fact]
         public void SupportModeListsTheProvidersOfItsTypeAndTheInstalledCertificates()
         {
             var config = Config();
-            var other = (XmlElement)config.SelectSingleNode("//validServiceProviders/add").CloneNode(true);
-            other.SetAttribute("entityID", "99999");
-            other.SetAttribute("healthIdentityCode", "1");
-            config.SelectSingleNode("//validServiceProviders").AppendChild(other);
+            AddProvider(config, "99999", "1");
+            AddProvider(config, "X1234", "2");
             config.Save(_config);
 
             string current = Environment.CurrentDirectory;
             Environment.CurrentDirectory = _folder;
             try
             {
-                using (var form = new ServiceProviderConfigForm(new StartupOptions()))
+                // An entity ID given on the command line is not added again in another letter case.
+                using (var form = new ServiceProviderConfigForm(new StartupOptions { EntityId = "x1234" }))
                 {
                     var entities = (ListBox)form.Controls.Find("EntityIdListBox", true).Single();
                     var certificates = (ListBox)form.Controls.Find("lbCertificates", true).Single();
 
-                    Assert.Equal(new[] { AdapterEnvironment.EntityId }, entities.Items.Cast<string>());
+                    Assert.Equal(new[] { AdapterEnvironment.EntityId, "X1234" }, entities.Items.Cast<string>());
                     Assert.True(((RadioButton)form.Controls.Find("rdbPrescriber", true).Single()).Checked);
                     Assert.StartsWith("Dorvafen Test Provider - ", (string)certificates.SelectedItem);
+                }
+
+                // A prescriber with Medchart keeps health code 3 (supporting 2), so its entries stay listed.
+                config.SelectSingleNode("//validServiceProviders/add/@healthIdentityCode").Value = "3";
+                config.SelectSingleNode("//validServiceProviders/add/@supportedHealthIdentityCodes").Value = "2";
+                config.Save(_config);
+                using (var form = new ServiceProviderConfigForm(new StartupOptions()))
+                {
+                    Assert.Equal(new[] { AdapterEnvironment.EntityId }, ((ListBox)form.Controls.Find("EntityIdListBox", true).Single()).Items.Cast<string>());
+                    Assert.True(((RadioButton)form.Controls.Find("rdbMedchartPrescriber", true).Single()).Checked);
                 }
             }
             finally
@@ -186,6 +204,15 @@ namespace Dorvafen.Tests
         [Fact]
         public void InstallModeInstallsThePrivateCertificateAndRecordsItsThumbprint()
         {
+            // A test authority shipped beside the tool must not become a trusted root.
+            var testAuthority = new X509Certificate2(AdapterEnvironment.DataFile("provider.pfx"), AdapterEnvironment.Password);
+            string testAuthorityFile = Path.Combine(AppDomain.CurrentDomain.BaseDirectory, "TestMedicareRoot.cer");
+            File.WriteAllBytes(testAuthorityFile, testAuthority.Export(X509ContentType.Cert));
+            var root = new X509Store(StoreName.Root, StoreLocation.LocalMachine);
+            root.Open(OpenFlags.ReadWrite);
+            root.Remove(testAuthority);
+            root.Close();
+
             string certificates = Path.Combine(_folder, @"C:\dorvafen\certificate");
             Directory.CreateDirectory(certificates);
             File.Copy(AdapterEnvironment.DataFile("gateway.pfx"), Path.Combine(certificates, "gateway.pfx"));
@@ -194,10 +221,40 @@ namespace Dorvafen.Tests
             config.SelectSingleNode("//certificateInformation/certificates/add/@thumbprint").Value = "";
             config.Save(_config);
 
-            Assert.Equal(2, RunTool("-au"));
+            try
+            {
+                Assert.Equal(2, RunTool("-au"));
+            }
+            finally
+            {
+                File.Delete(testAuthorityFile);
+            }
 
             Assert.Equal(_environment.GatewayThumbprint, Config().SelectSingleNode("//certificateInformation/certificates/add/@thumbprint").Value);
             Assert.False(File.Exists(Path.Combine(certificates, "password.txt")));
+            root.Open(OpenFlags.ReadOnly);
+            Assert.Empty(root.Certificates.Find(X509FindType.FindByThumbprint, testAuthority.Thumbprint, false));
+            root.Close();
+        }
+
+        [Fact]
+        public void RestartStartsAServiceThatIsStopped()
+        {
+            const string name = "Dorvafen Standard Adapter Service";
+            AdapterEnvironment.CopyBinaries(_folder);
+            var create = Process.Start(new ProcessStartInfo("mono", "ServiceControl.exe create \"" + name + "\" Dorvafen.DrabeNoAdapter.StandardAdapter.exe") { UseShellExecute = false, WorkingDirectory = _folder });
+            create.WaitForExit();
+            try
+            {
+                ServiceManager.RestartService(name, 30000);
+
+                Assert.Equal("Running", ServiceManager.ServiceStatus(name, 0).ToString());
+                ServiceManager.StopService(name, 30000);
+            }
+            finally
+            {
+                Microsoft.Win32.Registry.LocalMachine.DeleteSubKeyTree(@"SYSTEM\CurrentControlSet\Services\" + name, false);
+            }
         }
 
         [Fact]
