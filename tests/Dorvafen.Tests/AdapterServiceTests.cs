@@ -44,6 +44,8 @@ namespace Dorvafen.Tests
         public void StartPingsEachProviderAndThenAuditsItsVersion()
         {
             _environment.Gateway.AdapterVersions.Clear();
+            // Mono creates the host's singleton service (and so its ping timer) on the first call.
+            _adapter.GetAdapterVersion();
 
             for (int i = 0; i < 100 && !_environment.Gateway.AdapterVersions.ContainsKey(AdapterEnvironment.EntityId); i++)
             {
@@ -115,6 +117,42 @@ namespace Dorvafen.Tests
             Assert.Equal(4, results.Count);
             Assert.All(results, r => Assert.True(r.IsSuccessful));
             Assert.Equal(results.Select(r => r.Name), _adapter.PingWithSenderId(AdapterEnvironment.EntityId).Select(r => r.Name));
+        }
+
+        [Fact]
+        public void GatewayAdapterUsesTheBindingItIsGivenAndIsSharedSafely()
+        {
+            _environment.SetAppSetting("DorvafenAdapter.DorvafenGatewayBindingName", "NoSuchBinding");
+            dorvaFen.Adapter.Comms.DirectAdapter adapter;
+            try
+            {
+                adapter = new dorvaFen.Adapter.Comms.DirectAdapter("DorvafenGateway", new CertificateStore(), AdapterEnvironment.EntityId, AdapterEnvironment.HealthIdCode, new string[0], false);
+                Assert.Equal(4, adapter.Ping().Count);
+            }
+            finally
+            {
+                _environment.SetAppSetting("DorvafenAdapter.DorvafenGatewayBindingName", "DorvafenGateway");
+            }
+
+            // Callers sharing the adapter release its channel in turn, so every send succeeds.
+            var failures = new System.Collections.Concurrent.ConcurrentBag<Exception>();
+            var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
+            {
+                for (int i = 0; i < 5; i++)
+                {
+                    try
+                    {
+                        adapter.SendDorvafenMessage(MessageBuilder.AssembleMessage(Messages.Prescription(adapter.GenerateSCID()), "DORVAFEN001"), "DORVAFEN001", Guid.Empty, "GATEWAY");
+                    }
+                    catch (Exception ex)
+                    {
+                        failures.Add(ex);
+                    }
+                }
+            })).ToList();
+            threads.ForEach(t => t.Start());
+            threads.ForEach(t => t.Join());
+            Assert.Empty(failures);
         }
 
         [Fact]

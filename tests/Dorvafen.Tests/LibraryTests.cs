@@ -113,6 +113,21 @@ namespace Dorvafen.Tests
             Assert.Null(ValidationCode(Scid("3", "12345"), "DORVAFEN101", "2", "3"));
             Assert.Equal(ErrorCodes.E99011, ValidationCode(Scid("2", "12345"), "DORVAFEN101", "2", "3"));
             Assert.Equal(ErrorCodes.E99011, ValidationCode(Scid("3", "12345"), "DORVAFEN101", "2"));
+            Assert.Equal(ErrorCodes.E99013, ValidationCode("3123", "DORVAFEN101", "2", "3"));
+
+            var errors = new List<OperationError>();
+            Assert.False(new dorvaFen.Adapter.Comms.Helpers.Validations.MedchartScid101Validation(errors, "12345", "2", new[] { "3" }, "31").Validate());
+            Assert.Equal(ErrorCodes.E99012, Assert.Single(errors).Code);
+        }
+
+        [Fact]
+        public void RandomSequencesDoNotRepeat()
+        {
+            var sequences = new HashSet<string>();
+            for (int i = 0; i < 300000; i++)
+            {
+                Assert.True(sequences.Add(MessageBuilder.GenerateRandomSequence()));
+            }
         }
     }
 

@@ -46,6 +46,7 @@ namespace dorvaFen.Adapter.Comms
             this.healthId = healthId;
             this.supportedHealthIdentityCodes = supportedHealthIdentityCodes;
             this.UseKeepAlive = useKeepAlive;
+            this._bindingName = bindingName;
 
             // The certificate is resolved once here. Later factory rebuilds in AquireChannel and
             // ResetChannelFactory fetch it again, so a replaced certificate is picked up on
@@ -323,14 +324,15 @@ namespace dorvaFen.Adapter.Comms
             {
                 lock (ChannelLock)
                 {
+                    // Checked again inside the lock: another caller may have released it meanwhile.
                     if (useAbort)
                     {
-                        ((IClientChannel)_serviceChannel).Abort();
+                        ((IClientChannel)_serviceChannel)?.Abort();
                         _serviceChannel = null;
                     }
                     else if (!this.UseKeepAlive)
                     {
-                        ((ICommunicationObject)((IClientChannel)_serviceChannel)).Close();
+                        ((ICommunicationObject)((IClientChannel)_serviceChannel))?.Close();
                         _serviceChannel = null;
                     }
                 }
@@ -380,7 +382,7 @@ namespace dorvaFen.Adapter.Comms
             {
                 lock (ChannelLock)
                 {
-                    ((IClientChannel)_serviceChannel).Abort();
+                    ((IClientChannel)_serviceChannel)?.Abort();
                     _serviceChannel = null;
                 }
             }

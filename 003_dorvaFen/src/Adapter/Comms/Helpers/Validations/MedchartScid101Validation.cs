@@ -25,7 +25,7 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
         {
             bool result = true;
             // extract the healthCode and check that it is 3 and either the entity's or a supported health code.
-            string healthCode = _scid.Substring(0, 1);
+            string healthCode = _scid.Length > 0 ? _scid.Substring(0, 1) : string.Empty;
             // The health code must be "3", and also either the entity's own code or one of the
             // supported codes. Any other first character is rejected with E99011.
             if (healthCode != "3" || (healthCode != _healthIdCode && !ValidationHelper.IsSupportedHealthCode(_supportedHealthIdentityCodes, healthCode)))
@@ -33,7 +33,7 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
                 _validationErrors.Add(new OperationError(ErrorCodes.E99011, ErrorMessages.E99011));
                 result = false;
             }
-            else if (_scid.Substring(1, 5) != _entityId)
+            else if (_scid.Length < 6 || _scid.Substring(1, 5) != _entityId)
             {
                 _validationErrors.Add(new OperationError(ErrorCodes.E99012, ErrorMessages.E99012));
                 result = false;
