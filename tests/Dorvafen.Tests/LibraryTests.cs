@@ -138,7 +138,8 @@ namespace Dorvafen.Tests
         {
             var certificate = new X509Certificate2(AdapterEnvironment.DataFile("gateway.pfx"), AdapterEnvironment.Password, X509KeyStorageFlags.Exportable);
             var message = new XmlDocument();
-            message.LoadXml(Messages.Prescription("SCID1"));
+            // Text beyond ASCII, and an item without content (which is left unencrypted).
+            message.LoadXml(Messages.Prescription("SCID1").Replace("Amoxicillin", "Amoxicilline crème").Replace("</Items>", "<Item><Sequence>2</Sequence></Item></Items>"));
             string content = message.SelectSingleNode("//*[local-name()='Content']").InnerXml;
 
             XmlDocument encrypted = EncryptionHelper.EncryptMessage(message, certificate, "7");

@@ -54,6 +54,16 @@ namespace Dorvafen.Tests
         }
 
         [Fact]
+        public void StoreThatCannotBeReadFailsInsteadOfListingNothing()
+        {
+            using (var manager = new PsiCertificateManager(AdapterEnvironment.DataFile("missing.p12"), AdapterEnvironment.Password))
+            {
+                Assert.Throws<System.ApplicationException>(() => manager.ListPsiCertificates());
+                Assert.Throws<System.ApplicationException>(() => manager.FindPsiCertificateByThumbprint(_environment.ProviderThumbprint));
+            }
+        }
+
+        [Fact]
         public void AdapterReadsProviderCertificatesFromThePkiStore()
         {
             var config = new XmlDocument();

@@ -68,10 +68,11 @@ namespace dorvaFen.Adapter.Common.Helpers
 
                 //read the gzipstream and stuff the the appropriate place in the buffer
                 stepLength = stream.Read(buffer, pos, bufferStep);
-                pos += bufferStep;
+                pos += stepLength;
 
                 totalLength += stepLength;
-            } while (stepLength == bufferStep); //on last read - break out of the loop
+            } while (stepLength > 0); //a read may return fewer bytes; only 0 marks the end of the data
+            stream.Close();
 
             //make a buffer that size of the final decompressed data
             byte[] outputBuffer = new byte[totalLength];

@@ -50,7 +50,7 @@ namespace dorvaFen.Adapter.Common.Helpers
                         CryptoStream cs = new CryptoStream(ms, iCryptoTransform, CryptoStreamMode.Write);
                         if (content != null)
                         {
-                            byte[] compressedContent = CompressionHelper.Compress(UTF8Encoding.ASCII.GetBytes(content.InnerXml));
+                            byte[] compressedContent = CompressionHelper.Compress(UTF8Encoding.UTF8.GetBytes(content.InnerXml));
 
                             cs.Write(compressedContent, 0, compressedContent.Length);
                             cs.FlushFinalBlock();
@@ -99,6 +99,9 @@ namespace dorvaFen.Adapter.Common.Helpers
                                 XmlNode key = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='Key']");
                                 XmlNode iv = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='IV']");
                                 XmlNode version = item.SelectSingleNode(".//*[local-name()='SessionKey']/*[local-name()='CertificateVersion']");
+                                // An item without Content was not encrypted and has no session key.
+                                if (version == null)
+                                    continue;
 
                                 ICryptoTransform transformer = null;
                                 if (loadedCerts.ContainsKey(version.InnerText))
@@ -110,12 +113,13 @@ namespace dorvaFen.Adapter.Common.Helpers
                                 MemoryStream mx = new MemoryStream(Convert.FromBase64String(content.InnerText));
                                 CryptoStream cs = new CryptoStream(mx, transformer, CryptoStreamMode.Read);
 
-                                byte[] all = new byte[mx.Length];
-                                cs.Read(all, 0, all.Length);
+                                MemoryStream decrypted = new MemoryStream();
+                                cs.CopyTo(decrypted);
+                                byte[] all = decrypted.ToArray();
                                 
                                 byte[] bs = CompressionHelper.Decompress(all);
                             
-                                content.InnerXml = UTF8Encoding.ASCII.GetString(bs);
+                                content.InnerXml = UTF8Encoding.UTF8.GetString(bs);
                                 all = null;
                                 bs = null;
                                 mx.Close();

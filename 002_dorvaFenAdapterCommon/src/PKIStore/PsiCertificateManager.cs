@@ -159,9 +159,9 @@ namespace dorvaFen.Adapter.Common.PKIStore
 						bufLen = PsiCore.PsiGetValueLength(result.Value);
 						var p12Buffer = new byte[bufLen];
 						PsiCore.PsiGetValue(result.Value, p12Buffer, bufLen);
-						// PersistKeySet keeps the imported private key in a key container after
-						// this object is gone, and Exportable allows it to be exported again.
-						certificateCollection.Add(new X509Certificate2(p12Buffer, password,X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet));
+						// The imported private key lives as long as this object; Exportable allows
+						// it to be exported again, as installing it into a store does.
+						certificateCollection.Add(new X509Certificate2(p12Buffer, password,X509KeyStorageFlags.Exportable));
 					}else{
 						// Public certificate only, as DER bytes.
 						result.Value = PsiCore.PsiExportCertificate(store.Value, certificate.Value);
@@ -174,12 +174,13 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			}
 			else
 			{
-				// On failure the message text and code are fetched from the result, but no
-				// exception is thrown, so the caller receives an empty array.
+				// On failure the message text and code are fetched from the result and thrown, so
+				// a failed search is not taken for a store without the certificate.
 				bufLen = PsiCore.PsiGetMessageTextLength(result.Value);
 				StringBuilder message = new StringBuilder(bufLen);
 				PsiCore.PsiGetMessageText(result.Value, message, bufLen);
 				var messageCode = PsiCore.PsiGetMessageCode(result.Value);
+				throw new ApplicationException(string.Format("PKI certificate search failed: {0} ({1})", message, messageCode));
 
 			}
 			return certificateCollection.ToArray();
@@ -222,11 +223,12 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			}
 			else
 			{
-				// As in the search, a failed listing returns an empty array and no error.
+				// As in the search, a failed listing throws with the message text and code.
 				bufLen = PsiCore.PsiGetMessageTextLength(result.Value);
 				StringBuilder message = new StringBuilder(bufLen);
 				PsiCore.PsiGetMessageText(result.Value, message, bufLen);
 				var messageCode = PsiCore.PsiGetMessageCode(result.Value);
+				throw new ApplicationException(string.Format("PKI certificate listing failed: {0} ({1})", message, messageCode));
 
 			}
 			return certificateCollection.ToArray();
