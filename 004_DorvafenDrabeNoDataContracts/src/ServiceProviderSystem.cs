@@ -31,15 +31,15 @@ namespace Dorvafen.DrabeNo.DataContracts
 
 
         /// <summary>
-        /// The pattern is unanchored, so it matches any string containing at least one character; a
-        /// null or empty Name fails, but longer names may still pass.
+        /// The pattern is anchored, so the whole Name must be 1 to 150 characters; a null or empty
+        /// Name fails, and so does a longer one.
         /// </summary>
         [DataMember]
-        [RegexValidator(".{1,150}", MessageTemplate = "Vendor System Name is required and must be no longer than 150 characaters.")]        
+        [RegexValidator("^.{1,150}$", MessageTemplate = "Vendor System Name is required and must be no longer than 150 characaters.")]        
         public string Name { get; set; }
 
         [DataMember]
-        [RegexValidator(".{1,150}", MessageTemplate = "Vendor System Company Name is required and must be no longer than 150 characaters.")]        
+        [RegexValidator("^.{1,150}$", MessageTemplate = "Vendor System Company Name is required and must be no longer than 150 characaters.")]        
         public string Company { get; set; }
 
         /// <summary>

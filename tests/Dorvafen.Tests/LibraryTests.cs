@@ -29,6 +29,23 @@ namespace Dorvafen.Tests
         }
 
         [Fact]
+        public void ReleaseGroupDescriptionIsLimitedInLength()
+        {
+            Assert.True(new Dorvafen.DrabeNo.DataContracts.AutoUpdate.AutoUpdateReleaseGroup { Description = "Spring release" }.Validate().IsValid);
+            Assert.False(new Dorvafen.DrabeNo.DataContracts.AutoUpdate.AutoUpdateReleaseGroup { Description = new string('x', 300) }.Validate().IsValid);
+        }
+
+        [Fact]
+        public void CertificateSettingsWithoutASectionTakeTheirDefaults()
+        {
+            var settings = Dorvafen.DrabeNo.DataContracts.CertificateInformation.CertificateInformationConfiguration.Settings;
+
+            Assert.Equal(8, settings.IntervalInHours);
+            Assert.Equal("LocalMachine", settings.StoreLocation);
+            Assert.Equal("TrustedPeople", settings.StoreName);
+        }
+
+        [Fact]
         public void ServiceProviderChecksItsContactOnlyOnceItselfIsValid()
         {
             var provider = new ServiceProvider { Name = "user", ProviderNo = "12345678901234", ProviderSystem = new ServiceProviderSystem(), ProviderGroup = new ServiceProviderGroup(), ProviderType = ServiceProviderType.Prescriber, ProviderContact = new ServiceProviderContact() };

@@ -15,7 +15,7 @@ namespace Dorvafen.DrabeNo.DataContracts.AutoUpdate
         [DataMember]
         public int Id { get; set; }
         [DataMember]
-        [RegexValidator(".{1,50}",MessageTemplate = "Description is required and must be no longer than 250 characaters.")]
+        [RegexValidator("^.{1,50}$",MessageTemplate = "Description is required and must be no longer than 250 characaters.")]
         public string Description { get; set; }
         [DataMember]
         public int AutoUpdateReleaseId { get; set; }

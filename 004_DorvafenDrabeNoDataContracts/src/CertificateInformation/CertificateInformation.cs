@@ -137,13 +137,12 @@ namespace Dorvafen.DrabeNo.DataContracts.CertificateInformation
             set { this["useVersioningService"] = value; }
         }
 
-        [ConfigurationProperty("intervalInHours", IsRequired = false)]
+        [ConfigurationProperty("intervalInHours", IsRequired = false, DefaultValue = 8)]
         public int IntervalInHours
         {
             get 
             {
-                // The null check only applies when the attribute holds no value at all; an int
-                // property read from configuration normally yields 0 when it is absent, not 8.
+                // An absent attribute yields the declared default of 8.
                 if (this["intervalInHours"] == null)
                     return 8;
                 else
@@ -169,9 +168,9 @@ namespace Dorvafen.DrabeNo.DataContracts.CertificateInformation
 
         /// <summary>
         /// Declared required, so a config section that is loaded without storeLocation fails
-        /// parsing before the "LocalMachine" fallback is reached.
+        /// parsing; a blank section built in code reads the "LocalMachine" default.
         /// </summary>
-        [ConfigurationProperty("storeLocation", IsRequired = true)]
+        [ConfigurationProperty("storeLocation", IsRequired = true, DefaultValue = "LocalMachine")]
         public string StoreLocation
         {
             get
@@ -184,7 +183,7 @@ namespace Dorvafen.DrabeNo.DataContracts.CertificateInformation
             set { this["storeLocation"] = value; }
         }
 
-        [ConfigurationProperty("storeName", IsRequired = true)]
+        [ConfigurationProperty("storeName", IsRequired = true, DefaultValue = "TrustedPeople")]
         public string StoreName
         {
             get
