@@ -357,11 +357,12 @@ namespace dorvaFen.Adapter.StandardAdapter
                             success = IsPingSuccessful(result);
                             LogHelper.WriteTiming("Ping", item.Value.EntityId + "|" + success.ToString(), timer.Result);
                         }
-                        // Pinged changes only when Ping returns; an exception leaves it as it was.
                         item.Value.Pinged = success;
                     }
                     catch (Exception ex)
                     {
+                        // A ping that throws counts as failed, so the next non-forced ping retries it.
+                        item.Value.Pinged = false;
                         item.Value.Adapter.ResetChannelFactory();
                         message = string.Format("{0} The error occurred with the User Entity {1}. Details of the error are as follows: {2} {3}",
                             ErrorMessages.E99030,

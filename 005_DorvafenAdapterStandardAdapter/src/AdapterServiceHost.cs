@@ -62,11 +62,12 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             catch (Exception ex)
             {
-                // Start failures are only written to the event log, so the service still reports
-                // running but has no open host.
+                // Start failures are written to the event log and rethrown, so the service does not
+                // report running without an open host.
                 EventLog.WriteEntry(ServiceName,
                    string.Format("error starting service {0} {1}", ex.Message, ex.StackTrace),
                    EventLogEntryType.Error);
+                throw;
             }
         }
 
@@ -76,8 +77,12 @@ namespace dorvaFen.Adapter.StandardAdapter
         protected override void OnStop()
         {
             // Close is skipped when the host is already closed. A host left faulted by a failed
-            // Open would make Close throw.
-            if (_host != null && _host.State != CommunicationState.Closed)
+            // Open is aborted, since Close would throw.
+            if (_host != null && _host.State == CommunicationState.Faulted)
+            {
+                _host.Abort();
+            }
+            else if (_host != null && _host.State != CommunicationState.Closed)
             {
                 _host.Close();
             }

@@ -58,7 +58,8 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             finally
             {
-                this._timer.Enabled = true;
+                // Rearmed only while the service runs.
+                this._timer.Enabled = this._host != null;
             }
         }
 
@@ -77,6 +78,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                 }
             }
             this._host = null;
+            this._timer.Enabled = false;
         }
 
         protected override void Dispose(bool disposing)

@@ -56,6 +56,12 @@ namespace Dorvafen.Tests
         }
 
         [Fact]
+        public void StartFailsWhenTheServiceCannotListen()
+        {
+            Assert.ThrowsAny<Exception>(() => new AdapterServiceHost().StartDebug());
+        }
+
+        [Fact]
         public void GeneratedScidsPassValidationAndUnsupportedHealthCodesGiveNull()
         {
             foreach (string scid in new[] { _adapter.GenerateSCID(), _adapter.GenerateSCIDWithSenderId(AdapterEnvironment.EntityId), _adapter.GenerateSCIDWithHealthIdCode("1"), _adapter.GenerateSCIDWithSenderIdAndHealthIdCode(AdapterEnvironment.EntityId, "1") })

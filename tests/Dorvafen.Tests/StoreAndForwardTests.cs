@@ -96,6 +96,31 @@ namespace Dorvafen.Tests
         }
 
         [Fact]
+        public void MessageOfASenderThatCannotBePingedDoesNotHoldBackTheRest()
+        {
+            string scid = _adapter.GenerateSCID();
+            SendWithGatewayDown(scid);
+            string stored = Assert.Single(StoredFiles("Messages", scid));
+
+            // An older stored message of a sender this adapter does not serve.
+            string foreign = stored.Replace(scid, "299999" + scid.Substring(6));
+            File.WriteAllText(foreign, File.ReadAllText(stored).Replace("OrganisationID>12345<", "OrganisationID>99999<"));
+            File.SetLastWriteTime(foreign, DateTime.Now.AddMinutes(-1));
+            try
+            {
+                _environment.StartGateway();
+                WaitFor(() => !File.Exists(stored));
+
+                Assert.False(File.Exists(stored));
+                Assert.True(File.Exists(foreign));
+            }
+            finally
+            {
+                File.Delete(foreign);
+            }
+        }
+
+        [Fact]
         public void StoredMessageTheGatewayRefusesEndsInErrors()
         {
             string scid = _adapter.GenerateSCID();

@@ -1,8 +1,12 @@
 namespace dorvaFen.Adapter.StandardAdapter.Helpers
 {
+    using System;
     using System.ServiceModel;
 
-    public class ServiceClient<T> : ClientBase<T> where T : class
+    /// <summary>
+    /// Disposal goes through Dispose(bool), so a faulted client is aborted rather than closed.
+    /// </summary>
+    public class ServiceClient<T> : ClientBase<T>, IDisposable where T : class
     {
         private bool _disposed;
 
@@ -21,6 +25,11 @@ namespace dorvaFen.Adapter.StandardAdapter.Helpers
             {
                 return Channel;
             }
+        }
+
+        public void Dispose()
+        {
+            Dispose(true);
         }
 
         protected virtual void Dispose(bool disposing)

@@ -82,10 +82,10 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             XmlElement file = doc.CreateElement("Filename");
             XmlElement date = doc.CreateElement("Date");
 
-            scid.InnerXml = prescriptionScid;
-            guid.InnerXml = prescriptionGuid;
+            scid.InnerText = prescriptionScid;
+            guid.InnerText = prescriptionGuid;
             type.InnerXml = activityType.ToString();
-            file.InnerXml = filename;
+            file.InnerText = filename;
             date.InnerXml = DateTime.Now.ToString();
 
             entry.AppendChild(scid);
@@ -113,7 +113,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             //Find SCID and GUID in the body of the message
             var uidNode = x.SelectSingleNode(".//*[local-name()='SCID']");
             
-            string sendersId = uidNode.InnerText;
+            string sendersId = uidNode != null ? uidNode.InnerText : string.Empty;
 
             uidNode = x.SelectSingleNode(".//*[local-name()='GUID']");
             Guid guid;
@@ -185,6 +185,9 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                 {
                     var archiveMethod = ArchiveMethod.UnChanged;
                     var attemptSendUtc = DateTime.Now;
+                    // Nothing of the previous file carries over to this one.
+                    messageType = scid = errorMessage = string.Empty;
+                    messageId = Guid.Empty;
                     try
                     {
                         LogHelper.WriteInfo(LogPfx + "processing: " + file.Name);
@@ -239,7 +242,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                             {
                                 archiveMethod = ArchiveMethod.UnChanged;
                                 LogHelper.WriteInfo(LogPfx + "nothing done. leaving unchanged: " + file.Name);
-                                return;
+                                continue;
                             }
                         }
                         else
