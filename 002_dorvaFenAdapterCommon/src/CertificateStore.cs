@@ -158,7 +158,7 @@ namespace dorvaFen.Adapter.Common
             }
 
             // 1b) load the signing certificates of the service providers
-            var spConfig = dorvaFen.Adapter.Common.Configuration.AdapterConfigLoader.GetServiceProviderInformationSection();
+            var spConfig = AdapterConfigLoader.GetServiceProviderInformationSection();
             var csEnumerator = spConfig.ValidServiceProviders.GetEnumerator();
             while (csEnumerator.MoveNext())
             {

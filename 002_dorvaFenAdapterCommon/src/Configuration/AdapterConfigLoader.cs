@@ -17,7 +17,6 @@ namespace dorvaFen.Adapter.Common.Configuration
     public class AdapterConfigLoader : BaseConfigLoader
     {
         private static System.Configuration.Configuration _config;
-        private const string FileName = "Dorvafen.DrabeNoAdapter.StandardAdapter.exe.config";
         private const string BackupFileNameSuffix = ".bak";
         public static CertificateInformationConfiguration GetCertificationInformationSection()
         {
@@ -57,7 +56,7 @@ namespace dorvaFen.Adapter.Common.Configuration
                     // An empty or missing setting gives an empty list, never null. Items are
                     // trimmed, so "A, B" gives ["A","B"]. Empty items between commas are kept as
                     // empty strings.
-                    return messageTypes.Split(',').Select((i, index) => i.Trim()).ToList();
+                    return messageTypes.Split(',').Select(i => i.Trim()).ToList();
                 }
                 else
                 {
@@ -73,7 +72,7 @@ namespace dorvaFen.Adapter.Common.Configuration
                 var messageTypes = GetAppSetting(GetConfig(), "DorvafenAdapter.MessageTypesForSCIDValidationException");
                 if (!string.IsNullOrEmpty(messageTypes))
                 {
-                    return messageTypes.Split(',').Select((i, index) => i.Trim()).ToList();
+                    return messageTypes.Split(',').Select(i => i.Trim()).ToList();
                 }
                 else
                 {
@@ -89,7 +88,7 @@ namespace dorvaFen.Adapter.Common.Configuration
                 var messageTypes = GetAppSetting(GetConfig(), "DorvafenAdapter.MessageTypesForRemapException");
                 if (!string.IsNullOrEmpty(messageTypes))
                 {
-                    return messageTypes.Split(',').Select((i, index) => i.Trim()).ToList();
+                    return messageTypes.Split(',').Select(i => i.Trim()).ToList();
                 }
                 else
                 {
@@ -105,7 +104,7 @@ namespace dorvaFen.Adapter.Common.Configuration
                 var messageTypes = GetAppSetting(GetConfig(), "StoreAndForward.MessageTypeExceptions");
                 if (!string.IsNullOrEmpty(messageTypes))
                 {
-                    return messageTypes.Split(',').Select((i, index) => i.Trim()).ToList();
+                    return messageTypes.Split(',').Select(i => i.Trim()).ToList();
                 }
                 else
                 {
@@ -177,8 +176,7 @@ namespace dorvaFen.Adapter.Common.Configuration
                 // The default of 4000 applies only when the key is absent. A value that is not a
                 // number throws FormatException. Double.Parse uses the current culture, so a
                 // decimal separator depends on the machine.
-                var result = Double.Parse(GetAppSetting(GetConfig(), "Connection.ResponseLimit", "4000"));
-                return result;
+                return Double.Parse(GetAppSetting(GetConfig(), "Connection.ResponseLimit", "4000"));
             }
         }
 
@@ -188,8 +186,7 @@ namespace dorvaFen.Adapter.Common.Configuration
             {
                 // A value that is not an integer throws FormatException rather than falling back
                 // to the default.
-                var result = int.Parse(GetAppSetting(GetConfig(), "Connection.PersistenceInMinutes", "10"));
-                return result;
+                return int.Parse(GetAppSetting(GetConfig(), "Connection.PersistenceInMinutes", "10"));
             }
         }
 
@@ -197,8 +194,7 @@ namespace dorvaFen.Adapter.Common.Configuration
         {
             get
             {
-                var result = int.Parse(GetAppSetting(GetConfig(), "Connection.KeepAliveIntervalInSeconds", "420"));
-                return result;
+                return int.Parse(GetAppSetting(GetConfig(), "Connection.KeepAliveIntervalInSeconds", "420"));
             }
         }
 
@@ -206,8 +202,7 @@ namespace dorvaFen.Adapter.Common.Configuration
         {
             get
             {
-                var result = int.Parse(GetAppSetting(GetConfig(), "Connection.TimerIntervalInSeconds", "60"));
-                return result;
+                return int.Parse(GetAppSetting(GetConfig(), "Connection.TimerIntervalInSeconds", "60"));
             }
         }
 
@@ -231,19 +226,19 @@ namespace dorvaFen.Adapter.Common.Configuration
         {
             // The folder comes from the registered image path of the named Windows service. If
             // that service name changes, the file is looked for in a different place.
-            return System.IO.Path.Combine(GetServiceImagePath("Dorvafen Standard Adapter Service"), FileName);
+            return System.IO.Path.Combine(GetServiceImagePath(EnumConstants.DORVAFEN_SERVICE_NAME_ADAPTER), EnumConstants.DORVAFEN_SERVICE_CONFIG_FILE);
         }
 
         public static void PrepareConfigFile(string sourcePath)
         {
             var targetPath = GetConfigFileLocation();
-            var sourceConfig = System.IO.Path.Combine(sourcePath, FileName);
+            var sourceConfig = System.IO.Path.Combine(sourcePath, EnumConstants.DORVAFEN_SERVICE_CONFIG_FILE);
             // Copies the config only when none is installed yet, so an existing config is never
             // overwritten. If the source file is missing, nothing is copied and no error is
             // raised.
             if (!System.IO.File.Exists(targetPath))
             {
-                PrepareProgramDataFolder("dorvaFenAdapter");
+                PrepareProgramDataFolder(EnumConstants.ADAPTER_PROGDATA_FOLDER);
                 if (System.IO.File.Exists(sourceConfig))
                 {
                     System.IO.File.Copy(sourceConfig, targetPath);
@@ -258,8 +253,8 @@ namespace dorvaFen.Adapter.Common.Configuration
         /// <exception cref="Exception">thrown if old config is found but new config is not installed or the programData folder is not accessible</exception>
         public static bool MigrateConfigurationFile()
         {
-            var programDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), "dorvaFenAdapter");
-            var updaterFolder = Path.Combine(programDataFolder, "Updater");
+            var programDataFolder = Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.CommonApplicationData), EnumConstants.ADAPTER_PROGDATA_FOLDER);
+            var updaterFolder = Path.Combine(programDataFolder, EnumConstants.UPDATER_PROGDATA_FOLDER);
             return MigrateConfigurationFile(Path.Combine(updaterFolder, "adapter.backup.config"));
         }
 

@@ -12,14 +12,10 @@ namespace dorvaFen.Adapter.Common.Configuration
 {
     public abstract class BaseConfigLoader
     {
-        protected static System.Configuration.Configuration GetProgramDataConfigGetConfiguration(string subFolder, string fileName)
+        protected static System.Configuration.Configuration GetProgramDataConfiguration(string subFolder, string fileName)
         {
-            string configPath = GetProgramDataFilePath(subFolder, fileName);
-
-            ExeConfigurationFileMap configFileMap = new ExeConfigurationFileMap { ExeConfigFilename = configPath };
-            System.Configuration.Configuration config = ConfigurationManager.OpenMappedExeConfiguration(configFileMap, ConfigurationUserLevel.None);
-
-            return config;
+            ExeConfigurationFileMap configFileMap = new ExeConfigurationFileMap { ExeConfigFilename = GetProgramDataFilePath(subFolder, fileName) };
+            return ConfigurationManager.OpenMappedExeConfiguration(configFileMap, ConfigurationUserLevel.None);
         }
 
         protected static AppSettingsSection GetAppSettingsSection(System.Configuration.Configuration config)

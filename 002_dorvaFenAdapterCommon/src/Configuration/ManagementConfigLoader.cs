@@ -38,20 +38,19 @@ namespace dorvaFen.Adapter.Common.Configuration
 
         public static List<int> GetScheduleHours(string setting)
         {
-            List<int> hours = new System.Collections.Generic.List<int>();
+            List<int> hours = new List<int>();
 
             // Expects a comma-separated list, for example "2, 14" gives [2, 14]. The numbers are
             // not range-checked, duplicates are kept and the order is preserved.
-            string messageTypes = dorvaFen.Adapter.Common.Configuration.BaseConfigLoader.GetAppSetting(GetConfig(),setting);
-            if (string.IsNullOrEmpty(messageTypes))
+            string scheduleHours = GetAppSetting(GetConfig(),setting);
+            if (string.IsNullOrEmpty(scheduleHours))
             {
                 // A missing or empty setting is an error here, unlike the message-type lists,
                 // which default to empty.
                 throw new Exception(setting+" in plugins.config cannot be empty or missing");
             }
 
-            var strHours = messageTypes.Split(',').Select((i, index) => i.Trim()).ToList();
-            foreach (var hourStr in strHours)
+            foreach (var hourStr in scheduleHours.Split(',').Select(i => i.Trim()))
             {
                 int number;
                 if (!Int32.TryParse(hourStr, out number))
@@ -70,7 +69,7 @@ namespace dorvaFen.Adapter.Common.Configuration
 
         public static void PrepareProgramDataFolder()
         {
-            BaseConfigLoader.PrepareProgramDataFolder("dorvaFenAdapter");
+            BaseConfigLoader.PrepareProgramDataFolder(EnumConstants.ADAPTER_PROGDATA_FOLDER);
         }
     }
 }

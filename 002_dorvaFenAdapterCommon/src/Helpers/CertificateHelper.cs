@@ -156,10 +156,10 @@ namespace dorvaFen.Adapter.Common.Helpers
             certificate = new X509Certificate2(certificate.Export(X509ContentType.Pfx, password), password, X509KeyStorageFlags.MachineKeySet | X509KeyStorageFlags.Exportable | X509KeyStorageFlags.PersistKeySet);
 
             // Import the http listener certificate.
-            X509Store store2 = new X509Store(storeName, StoreLocation.LocalMachine);
-            store2.Open(OpenFlags.ReadWrite);
-            store2.Add(certificate);
-            store2.Close();
+            X509Store store = new X509Store(storeName, StoreLocation.LocalMachine);
+            store.Open(OpenFlags.ReadWrite);
+            store.Add(certificate);
+            store.Close();
 
             return certificate;
         }
@@ -191,10 +191,10 @@ namespace dorvaFen.Adapter.Common.Helpers
                         AccessControlType.Allow
                         ));
 
-                IdentityReference barSid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
+                IdentityReference administratorsSid = new SecurityIdentifier(WellKnownSidType.BuiltinAdministratorsSid, null);
                 sec.AddAccessRule(
                     new FileSystemAccessRule(
-                        barSid,
+                        administratorsSid,
                         FileSystemRights.AppendData |
                         FileSystemRights.ReadAttributes |
                         FileSystemRights.ReadData |
@@ -266,12 +266,10 @@ namespace dorvaFen.Adapter.Common.Helpers
 
         public static X509Certificate2[] GetPKICertificates(string pkistorelocation, string pkistorepassword)
         {
-            X509Certificate2[] certificates;
             using (var psiManager = new PKIStore.PsiCertificateManager(pkistorelocation, pkistorepassword))
             {
-                certificates = psiManager.ListPsiCertificates();
+                return psiManager.ListPsiCertificates();
             }
-            return certificates;
         }
 
         /// <summary>
@@ -284,12 +282,10 @@ namespace dorvaFen.Adapter.Common.Helpers
         public static X509Certificate2 GetPKICertificate(string thumbprint, string pkistorelocation, string pkistorepassword)
         {
             thumbprint = thumbprint.Replace(" ", "").Replace(":", "");
-            X509Certificate2 cert;
             using (var psiManager = new PKIStore.PsiCertificateManager(pkistorelocation, pkistorepassword))
             {
-                cert = psiManager.FindPsiCertificateByThumbprint(thumbprint, "password");
+                return psiManager.FindPsiCertificateByThumbprint(thumbprint, "password");
             }
-            return cert;
         }
     }
 }

@@ -35,7 +35,6 @@ namespace dorvaFen.Adapter.Common.Helpers
 
                 string keystring = EncryptSessionKeyItems(provider.Key, certificate);
                 string ivstring = EncryptSessionKeyItems(provider.IV, certificate);
-                string certificateversionstring = certVersionString;
 
                 xmlDocument.LoadXml(message.OuterXml);
 
@@ -58,7 +57,7 @@ namespace dorvaFen.Adapter.Common.Helpers
                             byte[] contentBytes = ms.ToArray();
                             ms.Close();
                             content.InnerXml = Convert.ToBase64String(contentBytes);
-                            InsertSessionKeyElement(xmlDocument, item, keystring, ivstring, certificateversionstring);
+                            InsertSessionKeyElement(xmlDocument, item, keystring, ivstring, certVersionString);
 
                             compressedContent = null;
                             contentBytes = null;
@@ -83,8 +82,7 @@ namespace dorvaFen.Adapter.Common.Helpers
         {
             try
             {
-                XmlDocument decryptedXml = new XmlDocument();
-                decryptedXml = message;
+                XmlDocument decryptedXml = message;
 
                 XmlNodeList eprescriptions = decryptedXml.SelectNodes(".//*[local-name()='ePrescription']");
 
@@ -143,8 +141,7 @@ namespace dorvaFen.Adapter.Common.Helpers
         /// <returns>The crypto manager.</returns>
         private static RijndaelManaged GetCryptoManager()
         {
-            RijndaelManaged cmanager = new RijndaelManaged();
-            return cmanager;
+            return new RijndaelManaged();
         }
 
         /// <summary>

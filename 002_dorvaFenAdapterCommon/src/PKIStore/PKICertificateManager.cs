@@ -9,14 +9,12 @@ namespace dorvaFen.Adapter.Common.PKIStore
         /// </summary>
         internal static X509Certificate2 GetCertificateFromPKIStore(string thumbprint, string storePath, string storePassword)
         {
-            X509Certificate2 x509Certificate2 = null;
             // The manager is disposed before the certificate is returned, so callers get it after
             // the store is released.
             using (PsiCertificateManager psiCertificateManager = new PsiCertificateManager(storePath, storePassword))
             {
-                x509Certificate2 = psiCertificateManager.FindPsiCertificateByThumbprint(thumbprint, "password");
+                return psiCertificateManager.FindPsiCertificateByThumbprint(thumbprint, "password");
             }
-            return x509Certificate2;
         }
     }
 }

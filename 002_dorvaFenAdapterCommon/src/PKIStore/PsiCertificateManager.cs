@@ -50,11 +50,7 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			get
 			{
 				// Only 1 counts as connected. Any other value is false.
-				var connected = PsiCore.PsiIsConnected(store.Value);
-				if(connected==1)
-					return true;
-				else
-					return false;
+				return PsiCore.PsiIsConnected(store.Value) == 1;
 			}
 		}
 
@@ -74,10 +70,9 @@ namespace dorvaFen.Adapter.Common.PKIStore
 				//insert ':' after 2 character
 				StringBuilder sb = new StringBuilder();
 				int index=0;
-				// Only the number of pieces in this literal is used, which is 20. Each pass copies
-				// one two-character pair of the 40-character thumbprint, so "AB12CD..." becomes
-				// "AB:12:CD:...".
-				foreach (var ss in "35:B9:49:8C:D6:03:9D:B3:37:BB:4D:09:E7:6B:34:7A:6B:1F:56:91".Split(':')) {
+				// Each pass copies one two-character pair of the 40-character thumbprint, so
+				// "AB12CD..." becomes "AB:12:CD:...".
+				while (index < certificateThumbprint.Length) {
 					sb.Append(certificateThumbprint.Substring(index, 2));    
 					index+=2;
 					// After the 20th pair the index reaches 40, the length, so no colon is added
@@ -89,7 +84,7 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			}
 			var filterParameters = new Dictionary<string, string>
 			{
-				{ "SHA-1 Fingerprint",  certificateThumbprint }
+				{ PsiCertificateAttribute.SHA1Fingerprint,  certificateThumbprint }
 			};
 
 			return FindPsiCertificate(filterParameters, password).FirstOrDefault();
@@ -106,7 +101,7 @@ namespace dorvaFen.Adapter.Common.PKIStore
 
 			var filterParameters = new Dictionary<string, string>
 			{
-				{ "Subject",  subject }
+				{ PsiCertificateAttribute.Subject,  subject }
 			};
 
 			return FindPsiCertificate(filterParameters).FirstOrDefault();
@@ -138,7 +133,7 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			result.Value = PsiCore.PsiFindCertificates(store.Value, selector.Value);
 
 			// enumerate the selection of certificates
-			if (result.IsCallSucessful())
+			if (result.IsCallSuccessful())
 			{
 				certificates.Value = PsiCore.PsiGetCertificates(result.Value);
 				iCertificates.Value = PsiCore.PsiGetIterator(certificates.Value);
@@ -201,7 +196,7 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			result.Value = PsiCore.PsiListCertificates(store.Value);
 
 			// enumerate the selection of certificates
-			if (result.IsCallSucessful())
+			if (result.IsCallSuccessful())
 			{
 				certificates.Value = PsiCore.PsiGetCertificates(result.Value);
 				iCertificates.Value = PsiCore.PsiGetIterator(certificates.Value);
@@ -296,11 +291,11 @@ namespace dorvaFen.Adapter.Common.PKIStore
 			/// <summary>
 			/// Treats the held handle as a call result. 0 means failed and 1 means succeeded.
 			/// </summary>
-			public bool IsCallSucessful()
+			public bool IsCallSuccessful()
 			{
-				var sucessFlag = PsiCore.PsiIsCallSuccessful(this.Value);
-				if (sucessFlag == 0) return false;
-				if (sucessFlag == 1) return true;
+				var successFlag = PsiCore.PsiIsCallSuccessful(this.Value);
+				if (successFlag == 0) return false;
+				if (successFlag == 1) return true;
 				// Any other return value is treated as an unknown state and throws instead of
 				// being guessed.
 				throw new ApplicationException("Call could not be verified");
