@@ -332,7 +332,7 @@ namespace dorvaFen.Adapter.Comms
                     }
                     else if (!this.UseKeepAlive)
                     {
-                        ((ICommunicationObject)((IClientChannel)_serviceChannel))?.Close();
+                        ((IClientChannel)_serviceChannel)?.Close();
                         _serviceChannel = null;
                     }
                 }

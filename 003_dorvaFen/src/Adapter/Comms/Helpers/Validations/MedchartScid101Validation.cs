@@ -3,6 +3,7 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
     using System.Collections.Generic;
     using dorvaFen.Adapter.Common;
     using Dorvafen.DrabeNo.DataContracts;
+    using Dorvafen.DrabeNo.DataContracts.DrabeNoConstants;
 
     public class MedchartScid101Validation
     {
@@ -28,7 +29,7 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
             string healthCode = _scid.Length > 0 ? _scid.Substring(0, 1) : string.Empty;
             // The health code must be "3", and also either the entity's own code or one of the
             // supported codes. Any other first character is rejected with E99011.
-            if (healthCode != "3" || (healthCode != _healthIdCode && !ValidationHelper.IsSupportedHealthCode(_supportedHealthIdentityCodes, healthCode)))
+            if (healthCode != HealthCodeIdConstant.Medchart || (healthCode != _healthIdCode && !ValidationHelper.IsSupportedHealthCode(_supportedHealthIdentityCodes, healthCode)))
             {
                 _validationErrors.Add(new OperationError(ErrorCodes.E99011, ErrorMessages.E99011));
                 result = false;

@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.Linq;
+using Dorvafen.DrabeNo.DataContracts.DrabeNoConstants;
 
 namespace dorvaFen.Adapter.Comms.Helpers.Validations
 {
@@ -17,7 +18,7 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
             healthCodes.Add(healthIdCode);
             // "3" is always removed, even when it is the entity's own code, because it belongs
             // only to DORVAFEN101. A null healthIdCode is still added to the list.
-            return healthCodes.Where(c=>c != "3").ToArray();
+            return healthCodes.Where(c=>c != HealthCodeIdConstant.Medchart).ToArray();
         }
 
         public static bool IsSupportedHealthCode(this List<string> supportedHealthIdentityCodes, string healthIdCode)
@@ -31,7 +32,6 @@ namespace dorvaFen.Adapter.Comms.Helpers.Validations
             // A null or empty list supports no code.
             if (supportedHealthIdentityCodes != null && supportedHealthIdentityCodes.Length > 0)
             {
-                result = false;
                 foreach (var code in supportedHealthIdentityCodes)
                 {
                     if (code == healthIdCode)
