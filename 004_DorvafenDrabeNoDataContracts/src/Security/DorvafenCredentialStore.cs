@@ -280,7 +280,7 @@ namespace Dorvafen.DrabeNo.DataContracts.Security
 
                     // The code must match and the type must list the given provider type,
                     // otherwise null.
-                    if (msgtype.ServiceProviderTypes.Exists(item1 => item1 == providertype))
+                    if (msgtype.ServiceProviderTypes.Exists(type => type == providertype))
                     {
                         return msgtype;
                     }

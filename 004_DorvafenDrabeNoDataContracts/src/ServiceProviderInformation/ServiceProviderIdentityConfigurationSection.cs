@@ -174,8 +174,7 @@ namespace Dorvafen.DrabeNo.DataContracts.ServiceProviderInformation
             var retVal = new System.Collections.Generic.List<string>();
             if (!string.IsNullOrEmpty(codes))
             {
-                var split = codes.Split(',');
-                foreach (var code in split)
+                foreach (var code in codes.Split(','))
                 {
                     var toadd = code.Trim();
                     if (!string.IsNullOrEmpty(toadd))
