@@ -15,6 +15,7 @@ using dorvaFen.Adapter.Common;
 using dorvaFen.Adapter.Common.Configuration;
 using dorvaFen.Adapter.Common.Helpers;
 using dorvaFen.Adapter.Common.Interfaces;
+using dorvaFen.Adapter.StandardAdapter.Helpers;
 
 
 namespace dorvaFen.Adapter.StandardAdapter
@@ -81,7 +82,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             catch (Exception ex)
             {
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99018, ErrorMessages.E99018);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99018, ErrorMessages.E99018);
             }
         }
 
@@ -98,7 +99,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             catch (Exception ex)
             {
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99018, ErrorMessages.E99018);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99018, ErrorMessages.E99018);
             }
         }
 
@@ -118,7 +119,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                 // Every failure here is reported against the sender id, even when the sender is
                 // known and the adapter call itself failed.
                 string message = string.Format(ErrorMessages.E99027, senderid);
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99018, message);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99018, message);
             }
         }
 
@@ -137,7 +138,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             catch (Exception ex)
             {
                 string message = string.Format(ErrorMessages.E99027, senderid);
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99018, message);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99018, message);
             }
         }
 
@@ -158,7 +159,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             catch (Exception ex)
             {
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99022, ErrorMessages.E99022);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99022, ErrorMessages.E99022);
             }
         }
 
@@ -244,7 +245,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                     FaultException<ServiceFault> fex = (FaultException<ServiceFault>)ex;
 
                     if (fex.Detail.Code != ErrorCodes.E00001)
-                        throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99006, ErrorMessages.E99006);
+                        throw ExceptionHelper.HandleException(ex, ErrorCodes.E99006, ErrorMessages.E99006);
 
                     if (fex.Detail.Code == ErrorCodes.E00001)
                         errorCode = ErrorCodes.E00001;
@@ -256,15 +257,15 @@ namespace dorvaFen.Adapter.StandardAdapter
                 {
                     if (messageDoc != null)
                     {
-                        DorvafenAdapterMessage message1 = MessageBuilder.CreateAdapterMessage(messageDoc.OuterXml, messagetype, conversationid, senderid, destinationid);
+                        DorvafenAdapterMessage storedMessage = MessageBuilder.CreateAdapterMessage(messageDoc.OuterXml, messagetype, conversationid, senderid, destinationid);
 
-                        StoreDorvafenAdapterMessage(message1, messagetype, new Guid(message1.Header.ConversationID), destinationid);
+                        StoreDorvafenAdapterMessage(storedMessage, messagetype, new Guid(storedMessage.Header.ConversationID), destinationid);
                     }
 
-                    throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, errorCode, ErrorMessages.E99016);
+                    throw ExceptionHelper.HandleException(ex, errorCode, ErrorMessages.E99016);
                 }
 
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99033, ErrorMessages.E99033);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99033, ErrorMessages.E99033);
             }
             finally
             {
@@ -311,7 +312,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                 // one. An unknown senderId makes this lookup throw again, so the E99030 error is
                 // replaced by that lookup error.
                 GetEntityInfo(senderId).Adapter.ResetChannelFactory();
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ErrorCodes.E99030, message);
+                throw ExceptionHelper.HandleException(ErrorCodes.E99030, message);
             }
         }
 
@@ -402,7 +403,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                             LogHelper.WriteTiming("AdapterVersionAudit", item.Value.EntityId, timer.Result);
                         }
                         item.Value.VersionAudited = true;
-                        EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, message, System.Diagnostics.EventLogEntryType.Information);
+                        EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, message, EventLogEntryType.Information);
                     }
                     catch (Exception ex)
                     {
@@ -412,7 +413,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                             ex.Message,
                             ex.Source);
                         item.Value.Adapter.ResetChannelFactory();
-                        EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, message, System.Diagnostics.EventLogEntryType.Warning);
+                        EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, message, EventLogEntryType.Warning);
                         LogHelper.WriteException(ex, message);
                     }
                 }
@@ -470,7 +471,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             if (!_adapterStash.ContainsKey(entityId))
             {
                 string message = string.Format(ErrorMessages.E99027, entityId);
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ErrorCodes.E99027, message);
+                throw ExceptionHelper.HandleException(ErrorCodes.E99027, message);
             }
 
             return _adapterStash[entityId];
@@ -506,7 +507,7 @@ namespace dorvaFen.Adapter.StandardAdapter
         {
             _certStore = new CertificateStore();
             ServiceProviderIdentityConfigurationSection serviceProviderSection = AdapterConfigLoader.GetServiceProviderInformationSection();
-            bool useLRconnection = dorvaFen.Adapter.Common.Configuration.AdapterConfigLoader.UseLongRunningWcfConnections;
+            bool useLongRunningConnection = AdapterConfigLoader.UseLongRunningWcfConnections;
             ChannelFactory<IInterfaceService> sharedChannelFactory=null;
 
             System.Collections.IEnumerator enumerator = serviceProviderSection.ValidServiceProviders.GetEnumerator();
@@ -517,13 +518,13 @@ namespace dorvaFen.Adapter.StandardAdapter
 
                 if (connection != null)
                 {
-                    string[] SupportedHealthIDs = ServiceProviderIdentityExt.ToSupportedHealthIdentityCodes(connection.SupportedHealthIdentityCodes);
+                    string[] supportedHealthIds = ServiceProviderIdentityExt.ToSupportedHealthIdentityCodes(connection.SupportedHealthIdentityCodes);
 
                     EntityInfo entity = new EntityInfo();
-                    if (useLRconnection)
+                    if (useLongRunningConnection)
                     {
                         LogHelper.WriteInfo("Using Longrunning connection");
-                        entity.Adapter = new DirectAdapter(AdapterConfigLoader.DorvafenGatewayBindingName, _certStore, connection.EntityID, connection.HealthIdentityCode, SupportedHealthIDs, useKeepAlive);
+                        entity.Adapter = new DirectAdapter(AdapterConfigLoader.DorvafenGatewayBindingName, _certStore, connection.EntityID, connection.HealthIdentityCode, supportedHealthIds, useKeepAlive);
                     }
                     else
                     {
@@ -532,10 +533,10 @@ namespace dorvaFen.Adapter.StandardAdapter
                         // provider met, and all later providers reuse it.
                         if (sharedChannelFactory == null)
                         {
-                            sharedChannelFactory = CommsFactory.CreateFactory<IInterfaceService>(dorvaFen.Adapter.Common.Configuration.AdapterConfigLoader.DorvafenGatewayBindingName, _certStore.GetEntityCertificate(connection.EntityID));
+                            sharedChannelFactory = CommsFactory.CreateFactory<IInterfaceService>(AdapterConfigLoader.DorvafenGatewayBindingName, _certStore.GetEntityCertificate(connection.EntityID));
                         }
 
-                        entity.Adapter = new DirectAdapter(_certStore, connection.EntityID, connection.HealthIdentityCode, SupportedHealthIDs, sharedChannelFactory);
+                        entity.Adapter = new DirectAdapter(_certStore, connection.EntityID, connection.HealthIdentityCode, supportedHealthIds, sharedChannelFactory);
                     }
                     
                     entity.EntityId = connection.EntityID;
@@ -543,7 +544,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                     entity.IsDefault = connection.IsDefault;
                     entity.Pinged = false;
                     entity.VersionAudited = false;
-                    entity.SupportedHealthIdCodes = SupportedHealthIDs;
+                    entity.SupportedHealthIdCodes = supportedHealthIds;
 
                     _adapterStash[entity.EntityId] = entity;
                 }
@@ -552,11 +553,11 @@ namespace dorvaFen.Adapter.StandardAdapter
 
         private void StoreDorvafenAdapterMessage(DorvafenAdapterMessage message, string messageType, Guid conversationId, string destinationId)
         {
-            dorvaFen.Adapter.StandardAdapter.Helpers.ServiceClient<Dorvafen.DrabeNoAdapter.IStoreAndForward> proxy = null;
+            ServiceClient<Dorvafen.DrabeNoAdapter.IStoreAndForward> proxy = null;
 
             try
             {
-                proxy = new dorvaFen.Adapter.StandardAdapter.Helpers.ServiceClient<Dorvafen.DrabeNoAdapter.IStoreAndForward>(AdapterConfigLoader.StoreAndForwardBindingName);
+                proxy = new ServiceClient<Dorvafen.DrabeNoAdapter.IStoreAndForward>(AdapterConfigLoader.StoreAndForwardBindingName);
 
                 proxy.Proxy.StoreMessage(message, messageType, conversationId.ToString(), destinationId);
 
@@ -570,7 +571,7 @@ namespace dorvaFen.Adapter.StandardAdapter
                     proxy.Abort();
 
                 LogHelper.WriteException(ex);
-                throw dorvaFen.Adapter.StandardAdapter.Helpers.ExceptionHelper.HandleException(ex, ErrorCodes.E99022, ErrorMessages.E99022);
+                throw ExceptionHelper.HandleException(ex, ErrorCodes.E99022, ErrorMessages.E99022);
             }
         }
 

@@ -101,7 +101,7 @@ namespace dorvaFen.Adapter.StandardAdapter
             if (_timings.Count == 0)
                 return 0;
 
-            return _timings.Sum()/(Convert.ToDouble(_timings.Count));
+            return _timings.Sum()/_timings.Count;
         }
 
         /// <summary>

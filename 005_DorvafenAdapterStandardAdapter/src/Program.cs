@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Diagnostics;
 using System.ServiceProcess;
 using System.Linq;
+using dorvaFen.Adapter.Common;
 using dorvaFen.Adapter.Common.Configuration;
 using dorvaFen.Adapter.Common.Helpers;
 
@@ -20,17 +21,17 @@ namespace dorvaFen.Adapter.StandardAdapter
                 LogHelper.Configure();
 
                 // The same flag decides whether the store-and-forward host runs in this process.
-                bool flag = AdapterConfigLoader.StoreAndForwardEnabled;
+                bool storeAndForwardEnabled = AdapterConfigLoader.StoreAndForwardEnabled;
 
-                LogHelper.WriteInfo("Store and forward setting is: " + flag.ToString());
+                LogHelper.WriteInfo("Store and forward setting is: " + storeAndForwardEnabled.ToString());
 
                 // Checking and creating an event source needs admin rights. An exception here is
                 // caught below, and then no service runs.
-                if (!EventLog.SourceExists("Dorvafen Standard Adapter Store and Forward Service"))
+                if (!EventLog.SourceExists(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD))
                 {
-                    EventLog.WriteEntry("Dorvafen Standard Adapter Service", "store and forward event source missing.  creating.", EventLogEntryType.Information);
+                    EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_ADAPTER, "store and forward event source missing.  creating.", EventLogEntryType.Information);
 
-                    EventLog.CreateEventSource("Dorvafen Standard Adapter Store and Forward Service", "AppLog");
+                    EventLog.CreateEventSource(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD, "AppLog");
                 }
 
                 // Create the Service Host
@@ -38,14 +39,14 @@ namespace dorvaFen.Adapter.StandardAdapter
                 servicesToRun.Add(new AdapterServiceHost());
 
                 // Both services run in one process, so ServiceBase.Run blocks until they stop.
-                if (flag)
+                if (storeAndForwardEnabled)
                     servicesToRun.Add(new StoreAndForwardServiceHost());
 
                 ServiceBase.Run(servicesToRun.ToArray());
             }
             catch(Exception ex)
             {
-                EventLog.WriteEntry("Dorvafen Standard Adapter Service",
+                EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_ADAPTER,
                     ex.Message + " " + ex.StackTrace,
                     EventLogEntryType.Error);                
             }

@@ -5,6 +5,7 @@ namespace dorvaFen.Adapter.StandardAdapter
     using System.ServiceModel;
     using System.ServiceProcess;
     using System.Timers;
+    using dorvaFen.Adapter.Common;
     using dorvaFen.Adapter.Common.Helpers;
     using dorvaFen.Adapter.StandardAdapter.StoreAndForward;
     using Dorvafen.DrabeNoAdapter;
@@ -21,14 +22,14 @@ namespace dorvaFen.Adapter.StandardAdapter
 
         public StoreAndForwardServiceHost()
         {
-            EventLog.WriteEntry(@"Dorvafen Standard Adapter Store and Forward Service", string.Format("Store and forward host constructing"), EventLogEntryType.Information);
+            EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD, "Store and forward host constructing", EventLogEntryType.Information);
             this.InitializeComponent();
             this._timer = new System.Timers.Timer();
         }
 
         protected override void OnStart(string[] args)
         {
-            EventLog.WriteEntry(@"Dorvafen Standard Adapter Store and Forward Service", string.Format("Store and forward starting"), EventLogEntryType.Information);
+            EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD, "Store and forward starting", EventLogEntryType.Information);
             try
             {
                 this._service = StoreAndForwardManager.Provider as IStoreAndForward;
@@ -42,10 +43,10 @@ namespace dorvaFen.Adapter.StandardAdapter
             }
             catch (Exception ex)
             {
-                EventLog.WriteEntry(@"Dorvafen Standard Adapter Store and Forward Service", ex.Message + " " + ex.StackTrace, EventLogEntryType.Error);
+                EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD, ex.Message + " " + ex.StackTrace, EventLogEntryType.Error);
                 throw;
             }
-            EventLog.WriteEntry(@"Dorvafen Standard Adapter Store and Forward Service", string.Format("Store and forward initialised"), EventLogEntryType.Information);
+            EventLog.WriteEntry(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD_OLD, "Store and forward initialised", EventLogEntryType.Information);
             LogHelper.WriteInfo("Store and Forward Service Host is active");
         }
 

@@ -17,8 +17,7 @@ namespace dorvaFen.Adapter.StandardAdapter.Helpers
             }
 
             var serviceFault = new ServiceFault(errorCode, errorMessage, ex.Message, serviceName.ToString());
-            var serviceFaultException = new FaultException<ServiceFault>(serviceFault, new FaultReason(errorMessage));
-            return serviceFaultException;
+            return new FaultException<ServiceFault>(serviceFault, new FaultReason(errorMessage));
         }
 
         public static FaultException<ServiceFault> HandleException(string errorCode, string errorMessage, ServiceName serviceName = ServiceName.SSAdatper)

@@ -107,15 +107,15 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
 
         public override void StoreMessage(DorvafenAdapterMessage message, string messageType, string conversationId, string destinationId)
         {
-            var x = new XmlDocument();
-            x.LoadXml(message.Payload);
+            var document = new XmlDocument();
+            document.LoadXml(message.Payload);
 
             //Find SCID and GUID in the body of the message
-            var uidNode = x.SelectSingleNode(".//*[local-name()='SCID']");
+            var uidNode = document.SelectSingleNode(".//*[local-name()='SCID']");
             
-            string sendersId = uidNode != null ? uidNode.InnerText : string.Empty;
+            string scid = uidNode != null ? uidNode.InnerText : string.Empty;
 
-            uidNode = x.SelectSingleNode(".//*[local-name()='GUID']");
+            uidNode = document.SelectSingleNode(".//*[local-name()='GUID']");
             Guid guid;
             if (uidNode != null)
             {
@@ -128,7 +128,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
 
             string msgSerialized = SerializationHelper.SerializeMessage(message);
 
-            string filename = IOHelper.GetFilename(this.MessageStorePath, messageType, sendersId, guid, conversationId, destinationId);
+            string filename = IOHelper.GetFilename(this.MessageStorePath, messageType, scid, guid, conversationId, destinationId);
             if (!IsInsideMessageStore(filename))
             {
                 throw new InvalidFileNameException("message filename is outside the message store.");
@@ -136,7 +136,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
             if (!File.Exists(filename))
             {
                 File.WriteAllText(filename, msgSerialized);
-                LogActivity(sendersId, guid.ToString(), ActivityType.Stored, filename, null);
+                LogActivity(scid, guid.ToString(), ActivityType.Stored, filename, null);
             }
         }
 
@@ -171,12 +171,10 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
         public override void ForwardMessages()
         {
             DorvafenAdapterMessage msg;
-            const string LogPfx = "[SF] ";
             string[] parts;
-            string scid = string.Empty;
-            string messageType = string.Empty;
+            string prescriptionGuid = string.Empty;
+            string prescriptionScid = string.Empty;
             Guid conversationId = Guid.Empty;
-            Guid messageId = Guid.Empty;
             string errorMessage = string.Empty;
 
             if (IsMessageStoreAvailable() && IsMessagesToForward())
@@ -186,8 +184,8 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                     var archiveMethod = ArchiveMethod.UnChanged;
                     var attemptSendUtc = DateTime.Now;
                     // Nothing of the previous file carries over to this one.
-                    messageType = scid = errorMessage = string.Empty;
-                    messageId = Guid.Empty;
+                    prescriptionScid = prescriptionGuid = errorMessage = string.Empty;
+                    conversationId = Guid.Empty;
                     try
                     {
                         LogHelper.WriteInfo(LogPfx + "processing: " + file.Name);
@@ -201,18 +199,19 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                         }
                         try
                         {
-                            conversationId = new Guid(parts[2]);
-                            messageId = new Guid(parts[3]);
+                            // The prescription GUID is parsed only as a check.
+                            new Guid(parts[2]);
+                            conversationId = new Guid(parts[3]);
                         }
                         catch (Exception)
                         {
                             throw new InvalidFileNameException("guids in filename invalid.");
                         }
                         // send and outbound message
-                        messageType = parts[1];
-                        scid = parts[2];
+                        prescriptionScid = parts[1];
+                        prescriptionGuid = parts[2];
                         msg = SerializationHelper.DeserializeMessage(File.ReadAllText(file.FullName));
-                        if (messageId == Guid.Empty)
+                        if (conversationId == Guid.Empty)
                         {
                             archiveMethod = ArchiveMethod.Error;
                             errorMessage = "conversation Guid has empty guid.";
@@ -224,7 +223,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                             {
                                 LogHelper.WriteInfo(LogPfx + "ping active: " + file.Name + " " + msg.Header.Sender.OrganisationID);
 
-                                if (RetryResendMessage(messageId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc))
+                                if (RetryResendMessage(conversationId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc))
                                 {
                                     _core.SendDorvafenMessageWithSenderId(msg.Payload, msg.Header.MessageType, new Guid(msg.Header.ConversationID), msg.Header.Sender.OrganisationID, msg.Header.Receiver.OrganisationID);
                                     archiveMethod = ArchiveMethod.Complete;
@@ -236,7 +235,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                                     errorMessage = "message too old or exceeded retry limit.";
                                     LogHelper.WriteInfo(LogPfx + "not resending due to limit exceeded: " + file.Name);
                                 }
-                                RemoveRetryCount(messageId);
+                                RemoveRetryCount(conversationId);
                             }
                             else
                             {
@@ -262,11 +261,11 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                     {
                         if (ex.Detail.Code == Common.ErrorCodes.E00001)
                         {
-                            IncrementRetryCount(messageId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc);
+                            IncrementRetryCount(conversationId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc);
                             throw;
                         }
                         errorMessage = ex.Message + @"|" + ex.Source + @"|" + ex.Detail;
-                        RemoveRetryCount(messageId);
+                        RemoveRetryCount(conversationId);
                         archiveMethod = ArchiveMethod.Error;
                         LogHelper.WriteException(ex, LogPfx + file.Name);
                     }
@@ -277,12 +276,12 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                         // if a service.faultexception<servicefault>, then archive the message as an error. server has received this.
                         if(ex.GetType() == typeof(FaultException<ServiceFault>))
                         {
-                            RemoveRetryCount(messageId);
+                            RemoveRetryCount(conversationId);
                             archiveMethod = ArchiveMethod.Error;
                         }
                         else
                         {
-                            IncrementRetryCount(messageId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc);
+                            IncrementRetryCount(conversationId, attemptSendUtc.ToUniversalTime(), file.LastWriteTimeUtc);
                             archiveMethod = ArchiveMethod.UnChanged;
                         }
 
@@ -290,7 +289,7 @@ namespace dorvaFen.Adapter.StandardAdapter.StoreAndForward
                     }
                     finally
                     {
-                        ArchiveFile(messageType, scid, file, archiveMethod, errorMessage);
+                        ArchiveFile(prescriptionScid, prescriptionGuid, file, archiveMethod, errorMessage);
                     }
                 }
             }

@@ -65,10 +65,9 @@ namespace Dorvafen.DrabeNoAdapter
             {
                 string filename = new FileInfo(fullFilename).Name;
                 string[] filenameParameters = filename.Split('_');
-                string messageType = filenameParameters[1];
                 // Parsed only as a check: a non-Guid third part throws and the method returns
                 // null.
-                string conversationId = new System.Guid(filenameParameters[2]).ToString();
+                string prescriptionGuid = new System.Guid(filenameParameters[2]).ToString();
 
                 return filenameParameters;
             }
