@@ -6,6 +6,7 @@ using System.Reflection;
 using System.Windows.Forms;
 using Dorvafen.StandardAdapter.Configuration.UI;
 using CommandLine;
+using dorvaFen.Adapter.Common;
 using dorvaFen.Adapter.Common.Configuration;
 using dorvaFen.Adapter.Common.Helpers;
 
@@ -64,7 +65,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                             EventLogEntryType.Information);
                         // Migrates from the fixed backup location only; no certificates are
                         // installed on this path.
-                        RunUpgradeTasks(Path.Combine("C:\\Dorvafen\\upgradebk\\", "Dorvafen.DrabeNoAdapter.StandardAdapter.exe.config"));
+                        RunUpgradeTasks(Path.Combine(EnumConstants.FC_UPGRADE_BACKUP_FOLDER, EnumConstants.DORVAFEN_SERVICE_CONFIG_FILE));
                         return 2;
                     }
                 }
@@ -178,13 +179,13 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                     // is meant.
                     if (pfxFiles.Count() == 1)
                     {
-                        var certificateTumbprint = CertificateHelper.InstallCertificateToWindowsStore(
+                        var certificateThumbprint = CertificateHelper.InstallCertificateToWindowsStore(
                             pfxFiles.First(), password).Thumbprint;
 
-                        SaveConfigurationEncryptionThumbprint(certificateTumbprint);
+                        SaveConfigurationEncryptionThumbprint(certificateThumbprint);
                         // The password file is deleted only after the thumbprint is saved; if
                         // anything fails first, the file stays and the next run tries again.
-                        File.Delete(Path.Combine(certificateFolder, "password.txt"));
+                        File.Delete(passwordFilePath);
                     }
                     else
                     {

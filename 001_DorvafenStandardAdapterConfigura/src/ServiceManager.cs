@@ -52,7 +52,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         {
             using (var service = new ServiceController(serviceName))
             {
-                int millisec1 = Environment.TickCount;
+                int startedTicks = Environment.TickCount;
 
                 var timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds);
                 // A service that is already stopped is only started.
@@ -63,10 +63,10 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 }
 
                 // count the rest of the timeout
-                int millisec2 = Environment.TickCount;
+                int stoppedTicks = Environment.TickCount;
                 // If stopping used the whole budget, this goes negative and TimeSpan gives a
                 // negative timeout to WaitForStatus.
-                timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds - (millisec2 - millisec1));
+                timeout = TimeSpan.FromMilliseconds(timeoutMilliseconds - (stoppedTicks - startedTicks));
 
                 service.Start();
                 service.WaitForStatus(ServiceControllerStatus.Running, timeout);

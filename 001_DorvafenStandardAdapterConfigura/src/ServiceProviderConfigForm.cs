@@ -15,11 +15,11 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
     {
         private X509Certificate2Collection x509Certificate2Collection;
         private List<string> entityIds = new List<string>();
-        private XmlDocument adpaterConfig = new XmlDocument();
-        private XmlDocument dorvaFenAdpaterConfig = new XmlDocument();
+        private XmlDocument adapterConfig = new XmlDocument();
+        private XmlDocument dorvaFenAdapterConfig = new XmlDocument();
         private StartupOptions _startupOptions;
         private const int TIME_OUT = 10000;
-        private XmlNode adpaterServiceProvidersNode;
+        private XmlNode adapterServiceProvidersNode;
         private XmlNode serviceProviderIdentityInformation;
         private XmlNode dorvaFenServiceProviderIdentityInformation;
         private XmlNode dorvaFenServiceProvidersNode;
@@ -44,8 +44,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             if (!string.IsNullOrEmpty(_healthIdCodeFromConfig))
                 healthIdCode = int.Parse(_healthIdCodeFromConfig);
 
-            // The supported code is read only for code 3. For any other code it stays 0.
-            if (healthIdCode == 3 && !string.IsNullOrEmpty(_supportedHealthIdFromConfig))
+            // The supported code is read only for the Medchart code 3. For any other code it stays 0.
+            if (healthIdCode == (int)HealthIdCodeType.MedChart && !string.IsNullOrEmpty(_supportedHealthIdFromConfig))
                 supportedHealthIdCode = int.Parse(_supportedHealthIdFromConfig);
 
             // Setting a radio button here raises RdbPharmacy_CheckedChanged, which sets
@@ -67,10 +67,10 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
         private void SetInitialHealthCodeType()
         {
-            if (healthIdCode == 1) rdbPharmacy.Checked = true;
-            else if (healthIdCode == 2) rdbPrescriber.Checked = true;
-            else if (healthIdCode == 3 && supportedHealthIdCode == 1) rdbMedchartPharmacy.Checked = true;
-            else if (healthIdCode == 3 && supportedHealthIdCode == 2) rdbMedchartPrescriber.Checked = true;
+            if (healthIdCode == (int)HealthIdCodeType.Pharmacy) rdbPharmacy.Checked = true;
+            else if (healthIdCode == (int)HealthIdCodeType.Prescriber) rdbPrescriber.Checked = true;
+            else if (healthIdCode == (int)HealthIdCodeType.MedChart && supportedHealthIdCode == (int)HealthIdCodeType.Pharmacy) rdbMedchartPharmacy.Checked = true;
+            else if (healthIdCode == (int)HealthIdCodeType.MedChart && supportedHealthIdCode == (int)HealthIdCodeType.Prescriber) rdbMedchartPrescriber.Checked = true;
         }
 
         private void InitializeForm()
@@ -147,8 +147,8 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 // nonexistent config.
                 if (File.Exists(configLocation))
                 {
-                    dorvaFenAdpaterConfig.Load(configLocation);
-                    dorvaFenServiceProvidersNode = dorvaFenAdpaterConfig.SelectSingleNode("//validServiceProviders");
+                    dorvaFenAdapterConfig.Load(configLocation);
+                    dorvaFenServiceProvidersNode = dorvaFenAdapterConfig.SelectSingleNode("//validServiceProviders");
 
                     // Only the first element child supplies the codes; later entries are ignored.
                     foreach (var dorvaFenNode in dorvaFenServiceProvidersNode.ChildNodes)
@@ -183,12 +183,10 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             foreach (X509Certificate2 cert in x509Certificate2Collection)
             {
                 string certSubject = cert.Subject;
-                string preFix = "";
-                preFix = "CN=";
-                int index = 0;
+                string preFix = "CN=";
                 // Keeps only the CN value for display. For example, "CN=Site A, O=Org" becomes
                 // "Site A". With no "CN=", the search starts from the whole subject.
-                index = certSubject.IndexOf(preFix);
+                int index = certSubject.IndexOf(preFix);
 
                 if (index >= 0)
                 {
@@ -244,7 +242,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             }
         }
 
-        private void LoadAdpaterConfigValues(bool populateListBox)
+        private void LoadAdapterConfigValues(bool populateListBox)
         {
             try
             {
@@ -252,14 +250,14 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
                 if (File.Exists(configLocation))
                 {
-                    adpaterConfig.Load(configLocation);
-                    adpaterServiceProvidersNode = adpaterConfig.SelectSingleNode("//validServiceProviders");
+                    adapterConfig.Load(configLocation);
+                    adapterServiceProvidersNode = adapterConfig.SelectSingleNode("//validServiceProviders");
 
                     // The thumbprint comes from the first child, and only when that child is an
                     // element.
-                    if (adpaterServiceProvidersNode.ChildNodes.Count > 0 && adpaterServiceProvidersNode.ChildNodes[0].NodeType == XmlNodeType.Element)
+                    if (adapterServiceProvidersNode.ChildNodes.Count > 0 && adapterServiceProvidersNode.ChildNodes[0].NodeType == XmlNodeType.Element)
                     {
-                        thumbprint = adpaterServiceProvidersNode.ChildNodes[0].Attributes["certificateThumbprint"].Value;
+                        thumbprint = adapterServiceProvidersNode.ChildNodes[0].Attributes["certificateThumbprint"].Value;
                     }
                 }
 
@@ -267,9 +265,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 if (populateListBox)
                 {
                     // This loop runs even when the file was missing, so
-                    // adpaterServiceProvidersNode is not guaranteed to be set here; the catch
+                    // adapterServiceProvidersNode is not guaranteed to be set here; the catch
                     // handles any failure.
-                    foreach (XmlNode node in adpaterServiceProvidersNode.ChildNodes)
+                    foreach (XmlNode node in adapterServiceProvidersNode.ChildNodes)
                     {
                         entityIds.Add(((XmlElement)node).GetAttribute("entityID"));
                     }
@@ -348,7 +346,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 {
                     // Passing false reloads only the XML and thumbprint, so entityIds is not
                     // appended to a second time.
-                    LoadAdpaterConfigValues(false);
+                    LoadAdapterConfigValues(false);
 
                     // With no certificate selected the index is -1, which throws here; the catch
                     // below reports it as a save error.
@@ -357,12 +355,12 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                     string userHealthIdCode = healthIdCode != 0 ? healthIdCode.ToString() : string.Empty;
                     string supportedHealthIdCodes = supportedHealthIdCode != 0 ? supportedHealthIdCode.ToString() : string.Empty;
 
-                    adpaterServiceProvidersNode = adpaterConfig.SelectSingleNode("//validServiceProviders");
-                    serviceProviderIdentityInformation = adpaterConfig.SelectSingleNode("//serviceProviderIdentityInformation");
+                    adapterServiceProvidersNode = adapterConfig.SelectSingleNode("//validServiceProviders");
+                    serviceProviderIdentityInformation = adapterConfig.SelectSingleNode("//serviceProviderIdentityInformation");
 
                     // All existing service provider entries are replaced by the current entityIds
                     // list.
-                    ConfigurationSettings.RemoveChildren(adpaterServiceProvidersNode);
+                    ConfigurationSettings.RemoveChildren(adapterServiceProvidersNode);
 
                     serviceProviderIdentityInformation.Attributes["storeType"].Value = storeType;
                     // storePath is always cleared on save.
@@ -375,7 +373,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                     foreach (string entityID in entityIds)
                     {
                         // Entity IDs are stored in upper case, whatever case was typed.
-                        ConfigurationSettings.AddUser(adpaterServiceProvidersNode, adpaterConfig, entityID.ToUpper(),
+                        ConfigurationSettings.AddUser(adapterServiceProvidersNode, adapterConfig, entityID.ToUpper(),
                             first, certificateThumbprint, userHealthIdCode, supportedHealthIdCodes);
                         first = "false";
                     }
@@ -414,7 +412,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             // returns.
             Hide();
             new ServiceTestForm(
-                adpaterConfig,
+                adapterConfig,
                 chkUpdateCertOnGateway.Checked,
                 cert,
                 _startupOptions).ShowDialog();
@@ -445,9 +443,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
                 if (File.Exists(configLocation))
                 {
-                    dorvaFenAdpaterConfig.Load(configLocation);
-                    dorvaFenServiceProvidersNode = dorvaFenAdpaterConfig.SelectSingleNode("//validServiceProviders");
-                    dorvaFenServiceProviderIdentityInformation = dorvaFenAdpaterConfig.SelectSingleNode("//serviceProviderIdentityInformation");
+                    dorvaFenAdapterConfig.Load(configLocation);
+                    dorvaFenServiceProvidersNode = dorvaFenAdapterConfig.SelectSingleNode("//validServiceProviders");
+                    dorvaFenServiceProviderIdentityInformation = dorvaFenAdapterConfig.SelectSingleNode("//serviceProviderIdentityInformation");
                     storeType = dorvaFenServiceProviderIdentityInformation.Attributes["storeType"].Value;
 
                     // The selected certificate defaults to the one on the first element entry.
@@ -498,19 +496,19 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         {
             if (rdbPharmacy.Checked)
             {
-                SetHealthCodeIds(1);
+                SetHealthCodeIds((int)HealthIdCodeType.Pharmacy);
             }
             else if (rdbPrescriber.Checked)
             {
-                SetHealthCodeIds(2);
+                SetHealthCodeIds((int)HealthIdCodeType.Prescriber);
             }
             else if (rdbMedchartPrescriber.Checked)
             {
-                SetHealthCodeIds(3, 2);
+                SetHealthCodeIds((int)HealthIdCodeType.MedChart, (int)HealthIdCodeType.Prescriber);
             }
             else if (rdbMedchartPharmacy.Checked)
             {
-                SetHealthCodeIds(3, 1);
+                SetHealthCodeIds((int)HealthIdCodeType.MedChart, (int)HealthIdCodeType.Pharmacy);
             }
 
         }

@@ -1,5 +1,6 @@
 using Dorvafen.DrabeNo.DataContracts;
 using Dorvafen.StandardAdapter.Configuration.UI.StandardAdapterService;
+using dorvaFen.Adapter.Common;
 using dorvaFen.Adapter.Common.Configuration;
 using dorvaFen.Adapter.Common.Helpers;
 using System;
@@ -34,9 +35,9 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
 
     public partial class ServiceTestForm : Form
     {
-        private const string DORVAFEN_ADAPTER_SERVICE = "Dorvafen Standard Adapter Service";
+        private const string DORVAFEN_ADAPTER_SERVICE = EnumConstants.DORVAFEN_SERVICE_NAME_ADAPTER;
         private const int TIME_OUT = 10000;
-        private XmlDocument _adpaterConfig;
+        private XmlDocument _adapterConfig;
         private bool result;
         private string updateGatewayMessage = "";
         private string saveConfigMessage = "";
@@ -67,18 +68,18 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             InitializeComponent();
         }
 
-        public ServiceTestForm(XmlDocument adpaterConfig, bool updateCertificateOnGateway, X509Certificate2 selectedCertificate, StartupOptions startupOptions)
+        public ServiceTestForm(XmlDocument adapterConfig, bool updateCertificateOnGateway, X509Certificate2 selectedCertificate, StartupOptions startupOptions)
         {
             InitializeComponent();
             progressBar.Style = ProgressBarStyle.Continuous;
             progressBar.Minimum = 0;
-            progressBar.Maximum = 6;
+            progressBar.Maximum = (int)ProgressState.RollbackConfigComplete;
             _updateCertificateOnGateway = updateCertificateOnGateway;
             _selectedCertificate = selectedCertificate;
             _startupOptions = startupOptions;
 
-            //keep the original _adpaterConfig
-            _adpaterConfig = adpaterConfig;
+            //keep the original _adapterConfig
+            _adapterConfig = adapterConfig;
             backgroundWorker.DoWork += Process;
             backgroundWorker.WorkerReportsProgress = true;
             backgroundWorker.RunWorkerCompleted += bw_RunWorkerCompleted;
@@ -155,12 +156,12 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         /// <summary>
         /// Returns false and sets an error message when the save throws, and does not rethrow.
         /// </summary>
-        private bool SaveAdpaterConfig(XmlDocument adpaterConfig)
+        private bool SaveAdapterConfig(XmlDocument adapterConfig)
         {
             bool r = false;
             try
             {
-                adpaterConfig.Save(AdapterConfigLoader.GetConfigFileLocation());
+                adapterConfig.Save(AdapterConfigLoader.GetConfigFileLocation());
                 r = true;
                 saveConfigMessage = "Save adapter configuration - successful";
                 EventLog.WriteEntry(DORVAFEN_ADAPTER_SERVICE, "Adapter configuration saved", EventLogEntryType.SuccessAudit);
@@ -200,15 +201,15 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         public static void RestartServices()
         {
             var status = ServiceManager.ServiceStatus(DORVAFEN_ADAPTER_SERVICE, TIME_OUT);
-            var storeAndForwardServiceState = ServiceManager.ServiceStatus("Dorvafen Standard Adapter Store & Forward Service", TIME_OUT);
+            var storeAndForwardServiceState = ServiceManager.ServiceStatus(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD, TIME_OUT);
             if (status == ServiceControllerStatus.Running)
                 ServiceManager.StopService(DORVAFEN_ADAPTER_SERVICE, TIME_OUT);
             if (storeAndForwardServiceState == ServiceControllerStatus.Running)
-                ServiceManager.StopService("Dorvafen Standard Adapter Store & Forward Service", TIME_OUT);
+                ServiceManager.StopService(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD, TIME_OUT);
             ServiceManager.StartService(DORVAFEN_ADAPTER_SERVICE, TIME_OUT);
             try
             {
-                ServiceManager.StartService("Dorvafen Standard Adapter Store & Forward Service", TIME_OUT);
+                ServiceManager.StartService(EnumConstants.DORVAFEN_SERVICE_NAME_STORED_FORWARD, TIME_OUT);
             }
             catch (Exception ex)
             {
@@ -222,7 +223,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
         /// certificate, and 1 when every provider failed or a step before any gateway update threw.
         /// The caller treats only 1 as failure.
         /// </summary>
-        private int UpdateCertificateOnGateway(XmlDocument adpaterConfig, X509Certificate2 certificate)
+        private int UpdateCertificateOnGateway(XmlDocument adapterConfig, X509Certificate2 certificate)
         {
             // Skipped when the caller did not ask for a gateway update or no certificate was
             // picked. The message stays empty, so the gateway label shows nothing.
@@ -237,7 +238,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             try
             {
                 //START: HACK: added update to activate ADM007
-                var messageTypesAppSettingsNode = adpaterConfig.SelectSingleNode("//appSettings/add[@key='DorvafenAdapter.MessageTypesForSCIDValidationException']");
+                var messageTypesAppSettingsNode = adapterConfig.SelectSingleNode("//appSettings/add[@key='DorvafenAdapter.MessageTypesForSCIDValidationException']");
 
                 // The ADM007 entry is written twice: once into the in-memory document, which is
                 // saved later, and once straight into the file on disk, followed by a restart, so
@@ -266,7 +267,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 // The entity IDs are collected before any gateway call, so the patch loop below
                 // goes over the same list; other nodes, such as comments, are skipped. If the
                 // validServiceProviders node is missing, this throws and the method returns 1.
-                foreach (XmlNode serviceProviderNode in adpaterConfig.SelectSingleNode("//validServiceProviders").SelectNodes("add"))
+                foreach (XmlNode serviceProviderNode in adapterConfig.SelectSingleNode("//validServiceProviders").SelectNodes("add"))
                 {
                     serviceProviders.Add(((XmlElement)serviceProviderNode).GetAttribute("entityID"));
                 }
@@ -303,7 +304,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                         // The entity ID goes into the XPath literally. A provider with no matching
                         // add node under this path is skipped quietly and is not counted as a
                         // failure.
-                        var serviceProviderNode = adpaterConfig.SelectSingleNode("//serviceProviderIdentityInformation/validServiceProviders/add[@entityID='" + serviceProvider + "']");
+                        var serviceProviderNode = adapterConfig.SelectSingleNode("//serviceProviderIdentityInformation/validServiceProviders/add[@entityID='" + serviceProvider + "']");
 
                         if (serviceProviderNode != null)
                         {
@@ -320,7 +321,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 }
 
                 //STEP 2: Save changed configuration and restart.
-                adpaterConfig.Save(AdapterConfigLoader.GetConfigFileLocation());
+                adapterConfig.Save(AdapterConfigLoader.GetConfigFileLocation());
                 RestartServices();
 
                 updateGatewayMessage = "Certificate updated on dorvaFen Gateway - " + (r == 0 ? "successful" : "partial success");
@@ -392,7 +393,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 AdapterConfigLoader.BackupConfigurationFile();
                 // Only a return of 1 counts as failure here; 2 (some providers, or a step after the
                 // gateway update, failed) still lets the save, restart and ping go ahead.
-                int ccuResult = UpdateCertificateOnGateway(_adpaterConfig, _selectedCertificate);
+                int ccuResult = UpdateCertificateOnGateway(_adapterConfig, _selectedCertificate);
                 result = ccuResult != 1;
 
                 if (!result)
@@ -404,7 +405,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
                 // threw above, so the !_updateCertificateOnGateway test never decides anything.
                 if (result || !_updateCertificateOnGateway)
                 {
-                    result = SaveAdpaterConfig(_adpaterConfig);
+                    result = SaveAdapterConfig(_adapterConfig);
                     backgroundWorker.ReportProgress((int)ProgressState.SavedConfig);
 
                     if (result)

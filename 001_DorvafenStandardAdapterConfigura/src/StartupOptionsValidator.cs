@@ -26,7 +26,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             var demandCertValues = new List<string> { _startupOptions.CertificateFilePath, _startupOptions.CertificatePassword };
             // A path and password must be given together or not at all; exactly one non-empty
             // value is an error.
-            var supplied = demandCertValues.Where(a => !string.IsNullOrEmpty(a)).ToList().Count();
+            var supplied = demandCertValues.Count(a => !string.IsNullOrEmpty(a));
             if(supplied == 1)
             {
                 throw new ArgumentException("Certificate file path and password are both required when either value is supplied.");
