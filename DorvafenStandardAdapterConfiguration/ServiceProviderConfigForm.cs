@@ -44,7 +44,7 @@ namespace Dorvafen.StandardAdapter.Configuration.UI
             if (!string.IsNullOrEmpty(_healthIdCodeFromConfig))
                 healthIdCode = int.Parse(_healthIdCodeFromConfig);
 
-            // The supported code is read only for the Medchart code 3. For any other code it stays 0.
+            // The supported code is read only for code 3. For any other code it stays 0.
             if (healthIdCode == (int)HealthIdCodeType.MedChart && !string.IsNullOrEmpty(_supportedHealthIdFromConfig))
                 supportedHealthIdCode = int.Parse(_supportedHealthIdFromConfig);
 
