@@ -8,9 +8,10 @@ if [ -f stubs/PsiCore/Makefile ]; then
 fi
 dotnet build Dorvafen.sln -nologo -v quiet
 
-# The configuration tool's tests open windows, so they need a display.
+# The configuration tool's tests open windows, so they need a display. Xvfb resets whenever its
+# last client closes and refuses connections meanwhile: -noreset keeps it up between the windows.
 if [ -z "${DISPLAY:-}" ] && command -v xvfb-run >/dev/null; then
-    xvfb-run -a dotnet test tests/Dorvafen.Tests --no-build -nologo
+    xvfb-run -a -s "-screen 0 1280x1024x24 -noreset" dotnet test tests/Dorvafen.Tests --no-build -nologo
 else
     dotnet test tests/Dorvafen.Tests --no-build -nologo
 fi

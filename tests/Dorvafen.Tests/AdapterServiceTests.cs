@@ -140,6 +140,12 @@ namespace Dorvafen.Tests
                 _environment.SetAppSetting("DorvafenAdapter.DorvafenGatewayBindingName", "DorvafenGateway");
             }
 
+            // The configuration was just reopened. Read it once on this thread, as the service does
+            // before its host opens: Mono's System.Configuration fails when two threads are the first
+            // to read a freshly opened configuration.
+            Action send = () => adapter.SendDorvafenMessage(MessageBuilder.AssembleMessage(Messages.Prescription(adapter.GenerateSCID()), "DORVAFEN001"), "DORVAFEN001", Guid.Empty, "GATEWAY");
+            send();
+
             // Callers sharing the adapter release its channel in turn, so every send succeeds.
             var failures = new System.Collections.Concurrent.ConcurrentBag<Exception>();
             var threads = Enumerable.Range(0, 4).Select(t => new Thread(() =>
@@ -148,7 +154,7 @@ namespace Dorvafen.Tests
                 {
                     try
                     {
-                        adapter.SendDorvafenMessage(MessageBuilder.AssembleMessage(Messages.Prescription(adapter.GenerateSCID()), "DORVAFEN001"), "DORVAFEN001", Guid.Empty, "GATEWAY");
+                        send();
                     }
                     catch (Exception ex)
                     {
